@@ -701,19 +701,19 @@ namespace ZusiCLIProject.FileLibrary.Zusi3
                         int[] saegeArray;
                         Size size = engine.CalcSize(s2006, false, out saegeArray);
                         Bitmap image = engine.CreateBitmap(s2006, false, size, saegeArray);
-                        image.Save("BuchfplTempResults\\" + name + ".2006.png");
+                        using (FileStream png = File.Create("BuchfplTempResults\\" + name + ".2006.png")) image.Save(png, System.Drawing.Imaging.ImageFormat.Png);
                         image = engine.CreateBitmap(s1979, false);
-                        image.Save("BuchfplTempResults\\" + name + ".1979.png");
+                        using (FileStream png = File.Create("BuchfplTempResults\\" + name + ".1979.png")) image.Save(png, System.Drawing.Imaging.ImageFormat.Png);
                         // Double sawteeth apply only to the 1965 output and are reset straight
                         // after.
                         engine.DoppelteSaegezaehne = true;
                         image = engine.CreateBitmap(s1965, false);
                         engine.DoppelteSaegezaehne = false;
-                        image.Save("BuchfplTempResults\\" + name + ".1965.png");
+                        using (FileStream png = File.Create("BuchfplTempResults\\" + name + ".1965.png")) image.Save(png, System.Drawing.Imaging.ImageFormat.Png);
                         image = engine.CreateBitmap(sAt, false);
-                        image.Save("BuchfplTempResults\\" + name + ".at.png");
+                        using (FileStream png = File.Create("BuchfplTempResults\\" + name + ".at.png")) image.Save(png, System.Drawing.Imaging.ImageFormat.Png);
                         image = engine.CreateBitmap(sDebug, false);
-                        image.Save("BuchfplTempResults\\" + name + ".0debug.png");
+                        using (FileStream png = File.Create("BuchfplTempResults\\" + name + ".0debug.png")) image.Save(png, System.Drawing.Imaging.ImageFormat.Png);
 
                         var metafile = engine.CreateMetafile(s2006, false, size, saegeArray);
                         metafile.Save("BuchfplTempResults\\" + name + ".2006" + ".emf");
@@ -2127,6 +2127,8 @@ namespace ZusiCLIProject.FileLibrary.Zusi3
                             j = found;
                         }
                     }
+                    z_t = zg.Eintraege[j];
+                    z_t1 = zg.Eintraege[Math.Min(j + 1, zg.Eintraege.Length - 1)];
                 }
                 // A station that is missing from this timetable is reported and skipped, and the
                 // row index stays put.
@@ -2459,12 +2461,13 @@ namespace ZusiCLIProject.FileLibrary.Zusi3
                         {
                             Buchfahrplan bak = currentInbetween;
                             // off is an index into the original rows, while currentInbetween has
-                            // lost refOff rows. refOff is never updated, though.
+                            // lost refOff rows.
                             currentInbetween = currentInbetween.Outsource(off - refOff);
+                            refOff = off;
                             bfs.Add(currentInbetween);
                             string[] parts1 = new string[refLuck + 1 - refOffRef];
                             Array.Copy(zuglaufParts, refOffRef, parts1, 0, parts1.Length);
-                            string[] parts2 = new string[zuglaufParts.Length - refLuck - refOffRef];
+                            string[] parts2 = new string[zuglaufParts.Length - refLuck];
                             Array.Copy(zuglaufParts, refLuck, parts2, 0, parts2.Length);
                             refOffRef = refLuck;
                             bak.Zuglauf = string.Join(" - ", parts1);
@@ -2564,11 +2567,11 @@ namespace ZusiCLIProject.FileLibrary.Zusi3
             float zero_t = float.MinValue;
             foreach (var t in Zeilen)
             {
+                // A backward jump in distance bigger than the threshold is added to this and all
+                // later rows. For example, values 100, 5, 10 become 100, 100, 105.
+                if (t.FplLaufweg + zero + unerheblichkeitsgrenze < zero_t)
+                    zero = zero_t - t.FplLaufweg;
                 t.FplLaufweg += zero;
-                // A backward jump in distance bigger than the threshold is added to all later
-                // rows. For example, values 100, 5, 10 become 100, 100, 105.
-                if (t.FplLaufweg + unerheblichkeitsgrenze < zero_t)
-                    zero += zero_t - t.FplLaufweg;
                 zero_t = t.FplLaufweg;
             }
         }
