@@ -240,8 +240,9 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
                                 StreckenDatei = Zusi.Deserialize(stream);
                         }
                         // The selection refers to element numbers, so it is read again against the
-                        // newly loaded file.
+                        // newly loaded file, and its length is computed anew.
                         Interface.RefreshBufferEditorSelection();
+                        oldSelection = null;
                     }
                 }
                 if (outstandingReloadLs3Datei > 0)
