@@ -488,9 +488,10 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
                         if (fileNames.Length > 0)
                         {
                             StreckenDateiFullPath = fileNames[0];
-                            // The relative path is kept with exactly one leading backslash,
-                            // whether or not the data directory ended in one.
-                            StreckenDateiRelativePath = StreckenDateiFullPath.Remove(0, dataDir.Length);
+                            // The relative path is kept with backslashes, as the files write
+                            // it, and with exactly one leading backslash, whether or not the data
+                            // directory ended in one.
+                            StreckenDateiRelativePath = StreckenDateiFullPath.Remove(0, dataDir.Length).Replace(Path.DirectorySeparatorChar, '\\');
                             if (StreckenDateiRelativePath.StartsWith("\\"))
                                 break;
                             StreckenDateiRelativePath = "\\" + StreckenDateiRelativePath;

@@ -1,0 +1,76 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions;
+using Xunit;
+
+namespace ZusiCLIProject.Tests.EditorExtensions
+{
+    public class ProgramTests
+    {
+        private const string Title = "Zusi 3D-Editor [Strecke.st3, Land.ls3]";
+
+        /// <summary>Starts the editor stand-in and returns the id of the process that published the tree.</summary>
+        internal static int StartEditor(EditorTrees trees, string name, string tree, List<int> started)
+        {
+            string treeFile = trees.Files.Write(name + ".xml", tree);
+            var known = Directory.GetFiles(trees.Folder, "*.xml");
+            var editor = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Zusi3DEditor.exe") + "\" \"" + treeFile + "\"") { UseShellExecute = false, RedirectStandardOutput = true });
+            started.Add(editor.Id);
+            string published = null;
+            Assert.True(EditorTrees.WaitFor(() => (published = Directory.GetFiles(trees.Folder, "*.xml").Except(known).FirstOrDefault()) != null, 30));
+            started.Add(int.Parse(Path.GetFileNameWithoutExtension(published)));
+            return started.Last();
+        }
+
+        internal static void Kill(int pid)
+        {
+            try { Process.GetProcessById(pid).Kill(); } catch (Exception) { }
+        }
+
+        /// <summary>The open overlays of the editors that the tests started; other editors may run beside them.</summary>
+        private static LaengeOverlay[] Overlays() => Application.OpenForms.OfType<LaengeOverlay>().Where(f => !f.IsDisposed && File.Exists(Path.Combine(Environment.GetEnvironmentVariable("ZUSI_UIA_DIR"), f.EditorInvoke.Interface.ProcessId + ".xml"))).ToArray();
+
+        [Fact]
+        public void Program_ShowsOneOverlayPerEditorWithItsSelectedLengthUntilEnded()
+        {
+            var started = new List<int>();
+            using (var trees = new EditorTrees())
+            {
+                try
+                {
+                    StartEditor(trees, "a", EditorTrees.MainWindow(Title, "", "Element Nr. 10", "Element Nr. 11"), started);
+                    int b = StartEditor(trees, "b", EditorTrees.MainWindow(Title, "", "Element Nr. 11"), started);
+                    MethodInfo main = typeof(LaengeOverlay).Assembly.GetType("ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions.Program").GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static);
+                    var program = new Thread(() => main.Invoke(null, null));
+                    program.SetApartmentState(ApartmentState.STA);
+                    program.Start();
+
+                    Assert.True(EditorTrees.WaitFor(() => Overlays().Select(o => o.Controls[0].Text).OrderBy(t => t).SequenceEqual(new[] { "10.00 m", "15.00 m" }), 30));
+                    Assert.Equal(new[] { "Zusi Editor Extensions", "Zusi Editor Extensions" }, Overlays().Select(o => o.Text));
+
+                    trees.Publish(b, EditorTrees.MainWindow(Title, "", "Element Nr. 10"));
+                    Assert.True(EditorTrees.WaitFor(() => Overlays().Any(o => o.Controls[0].Text == "5.00 m"), 10));
+
+                    Kill(b);
+                    Assert.True(EditorTrees.WaitFor(() => Overlays().Length == 1, 20));
+                    Assert.Equal("15.00 m", Overlays()[0].Controls[0].Text);
+
+                    LaengeOverlay overlay = Overlays()[0];
+                    overlay.Invoke((Action)(() => overlay.ContextMenuStrip.Items["menuBeenden"].PerformClick()));
+                    Assert.True(program.Join(TimeSpan.FromSeconds(60)));
+                    Assert.Empty(Overlays());
+                }
+                finally
+                {
+                    started.ForEach(Kill);
+                }
+            }
+        }
+    }
+}
