@@ -169,7 +169,7 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
                 if (z2 == 14) tmpZ2 = 802;
                 else if (z2 == 13) tmpZ2 = 786;
                 if (z2 == 12) tmpZ2 = 290;
-                if (z2 == 11) tmpZ2 = 306;
+                if (z2 == 11) tmpZ2 = 562;
                 if (z2 == 10) tmpZ2 = 546;
                 if (z2 == 9) tmpZ2 = 530;
                 if (z2 == 8) tmpZ2 = 801;

@@ -122,7 +122,7 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
                 }
                 if (c == ')')
                 {
-                    isStart = false; continue;
+                    isStart = false; isUp = false; isLow = false; continue;
                 }
                 try
                 {

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Concurrent;
 using System.Diagnostics;
+using System.Runtime.ExceptionServices;
 using System.IO;
 using System.Threading;
 
@@ -70,6 +72,54 @@ namespace ZusiCLIProject.Tests.EditorExtensions
         {
             Environment.SetEnvironmentVariable("ZUSI_UIA_DIR", oldFolder);
             Files.Dispose();
+        }
+    }
+
+    /// <summary>
+    /// The one thread that runs every test's forms. Mono's Windows Forms wakes a message loop for
+    /// work posted from other threads only on the thread that used Windows Forms first.
+    /// </summary>
+    public static class UiThread
+    {
+        private static readonly BlockingCollection<Action> work = new BlockingCollection<Action>();
+
+        static UiThread()
+        {
+            // The thread gets the queue itself, since it must not wait for this type to be initialised.
+            BlockingCollection<Action> queue = work;
+            var thread = new Thread(() => { foreach (Action action in queue.GetConsumingEnumerable()) action(); }) { IsBackground = true };
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            Run(() => { using (var control = new System.Windows.Forms.Control()) control.CreateControl(); });
+        }
+
+        /// <summary>Runs the action there and waits for it.</summary>
+        public static void Run(Action action)
+        {
+            Exception error = null;
+            using (var done = new ManualResetEventSlim())
+            {
+                work.Add(() =>
+                {
+                    try { action(); }
+                    catch (Exception e) { error = e; }
+                    finally { done.Set(); }
+                });
+                done.Wait();
+            }
+            if (error != null) ExceptionDispatchInfo.Capture(error).Throw();
+        }
+
+        /// <summary>Starts the action there without waiting; the returned event is set when it ends.</summary>
+        public static ManualResetEvent Start(Action action)
+        {
+            var done = new ManualResetEvent(false);
+            work.Add(() =>
+            {
+                try { action(); }
+                finally { done.Set(); }
+            });
+            return done;
         }
     }
 

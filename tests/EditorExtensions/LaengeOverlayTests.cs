@@ -14,56 +14,59 @@ namespace ZusiCLIProject.Tests.EditorExtensions
         [Fact]
         public void Settings_FollowTheEditorsFocusAndReachTheFinder()
         {
-            using (var trees = new EditorTrees())
+            UiThread.Run(() =>
             {
-                string focused = EditorTrees.MainWindow(Title, "", "Element Nr. 11");
-                trees.Publish(Self, focused);
-                var finder = new EditorFindAndInvoke();
-                var invoke = new EditorInvoke(Self, new ImmediateContext());
-                var overlay = new LaengeOverlay() { SynchronizationContext = new ImmediateContext(), ContextMenueOptions = finder, EditorInvoke = invoke };
-                ToolStripItemCollection items = overlay.ContextMenuStrip.Items;
-                var settings = new[] { "menuTopMost", "menuAutoTopMost", "menuAutoHide", "menuAutoCopy", "menuAutoBeep" };
-                bool[] before = Array.ConvertAll(settings, n => ((ToolStripMenuItem)items[n]).Checked);
-                void Set(string name, bool value)
+                using (var trees = new EditorTrees())
                 {
-                    if (((ToolStripMenuItem)items[name]).Checked != value) items[name].PerformClick();
-                }
-                try
-                {
-                    overlay.Show();
-                    Set("menuTopMost", false);
-                    Set("menuAutoTopMost", true);
-                    Set("menuAutoHide", true);
-                    Set("menuAutoBeep", true);
-                    Set("menuAutoCopy", true);
-                    Assert.True(finder.AutoHide);
-                    Assert.True(finder.BeepDebugging);
+                    string focused = EditorTrees.MainWindow(Title, "", "Element Nr. 11");
+                    trees.Publish(Self, focused);
+                    var finder = new EditorFindAndInvoke();
+                    var invoke = new EditorInvoke(Self, new ImmediateContext());
+                    var overlay = new LaengeOverlay() { SynchronizationContext = new ImmediateContext(), ContextMenueOptions = finder, EditorInvoke = invoke };
+                    ToolStripItemCollection items = overlay.ContextMenuStrip.Items;
+                    var settings = new[] { "menuTopMost", "menuAutoTopMost", "menuAutoHide", "menuAutoCopy", "menuAutoBeep" };
+                    bool[] before = Array.ConvertAll(settings, n => ((ToolStripMenuItem)items[n]).Checked);
+                    void Set(string name, bool value)
+                    {
+                        if (((ToolStripMenuItem)items[name]).Checked != value) items[name].PerformClick();
+                    }
+                    try
+                    {
+                        overlay.Show();
+                        Set("menuTopMost", false);
+                        Set("menuAutoTopMost", true);
+                        Set("menuAutoHide", true);
+                        Set("menuAutoBeep", true);
+                        Set("menuAutoCopy", true);
+                        Assert.True(finder.AutoHide);
+                        Assert.True(finder.BeepDebugging);
 
-                    invoke.Refresh(true);
-                    Assert.Equal("10.00 m", overlay.Controls[0].Text);
-                    Assert.Equal("10.00 m", Clipboard.GetText());
-                    Assert.True(overlay.TopMost);
-                    Assert.True(overlay.Visible);
+                        invoke.Refresh(true);
+                        Assert.Equal("10.00 m", overlay.Controls[0].Text);
+                        Assert.Equal("10.00 m", Clipboard.GetText());
+                        Assert.True(overlay.TopMost);
+                        Assert.True(overlay.Visible);
 
-                    trees.Publish(Self, focused.Replace(" Focused=\"true\"", ""));
-                    invoke.Refresh(false);
-                    Assert.False(overlay.TopMost);
-                    Assert.False(overlay.Visible);
+                        trees.Publish(Self, focused.Replace(" Focused=\"true\"", ""));
+                        invoke.Refresh(false);
+                        Assert.False(overlay.TopMost);
+                        Assert.False(overlay.Visible);
 
-                    Set("menuAutoHide", false);
-                    Set("menuTopMost", true);
-                    Set("menuAutoBeep", false);
-                    Assert.True(overlay.Visible);
-                    Assert.True(overlay.TopMost);
-                    Assert.False(finder.AutoHide);
-                    Assert.False(finder.BeepDebugging);
+                        Set("menuAutoHide", false);
+                        Set("menuTopMost", true);
+                        Set("menuAutoBeep", false);
+                        Assert.True(overlay.Visible);
+                        Assert.True(overlay.TopMost);
+                        Assert.False(finder.AutoHide);
+                        Assert.False(finder.BeepDebugging);
+                    }
+                    finally
+                    {
+                        for (int i = 0; i < settings.Length; i++) Set(settings[i], before[i]);
+                        overlay.Close();
+                    }
                 }
-                finally
-                {
-                    for (int i = 0; i < settings.Length; i++) Set(settings[i], before[i]);
-                    overlay.Close();
-                }
-            }
+            });
         }
     }
 }

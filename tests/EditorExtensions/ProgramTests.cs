@@ -15,12 +15,13 @@ namespace ZusiCLIProject.Tests.EditorExtensions
     {
         private const string Title = "Zusi 3D-Editor [Strecke.st3, Land.ls3]";
 
-        /// <summary>Starts the editor stand-in and returns the id of the process that published the tree.</summary>
+        /// <summary>Starts the editor stand-in, its output going to a file, and returns the id of the
+        /// process that published the tree.</summary>
         internal static int StartEditor(EditorTrees trees, string name, string tree, List<int> started)
         {
             string treeFile = trees.Files.Write(name + ".xml", tree);
             var known = Directory.GetFiles(trees.Folder, "*.xml");
-            var editor = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Zusi3DEditor.exe") + "\" \"" + treeFile + "\"") { UseShellExecute = false, RedirectStandardOutput = true });
+            var editor = Process.Start(new ProcessStartInfo("sh", "-c 'exec mono \"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Zusi3DEditor.exe") + "\" \"" + treeFile + "\" > \"" + treeFile + ".log\" 2>&1'") { UseShellExecute = false });
             started.Add(editor.Id);
             string published = null;
             Assert.True(EditorTrees.WaitFor(() => (published = Directory.GetFiles(trees.Folder, "*.xml").Except(known).FirstOrDefault()) != null, 30));
@@ -47,9 +48,7 @@ namespace ZusiCLIProject.Tests.EditorExtensions
                     StartEditor(trees, "a", EditorTrees.MainWindow(Title, "", "Element Nr. 10", "Element Nr. 11"), started);
                     int b = StartEditor(trees, "b", EditorTrees.MainWindow(Title, "", "Element Nr. 11"), started);
                     MethodInfo main = typeof(LaengeOverlay).Assembly.GetType("ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions.Program").GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static);
-                    var program = new Thread(() => main.Invoke(null, null));
-                    program.SetApartmentState(ApartmentState.STA);
-                    program.Start();
+                    ManualResetEvent ended = UiThread.Start(() => main.Invoke(null, null));
 
                     Assert.True(EditorTrees.WaitFor(() => Overlays().Select(o => o.Controls[0].Text).OrderBy(t => t).SequenceEqual(new[] { "10.00 m", "15.00 m" }), 30));
                     Assert.Equal(new[] { "Zusi Editor Extensions", "Zusi Editor Extensions" }, Overlays().Select(o => o.Text));
@@ -63,7 +62,7 @@ namespace ZusiCLIProject.Tests.EditorExtensions
 
                     LaengeOverlay overlay = Overlays()[0];
                     overlay.Invoke((Action)(() => overlay.ContextMenuStrip.Items["menuBeenden"].PerformClick()));
-                    Assert.True(program.Join(TimeSpan.FromSeconds(60)));
+                    Assert.True(ended.WaitOne(TimeSpan.FromSeconds(60)));
                     Assert.Empty(Overlays());
                 }
                 finally
