@@ -13,7 +13,7 @@ namespace ZusiCLIProject.FileLibrary.Zusi3
         /// <summary>
         /// Environment variable that holds the data directories, separated by Path.PathSeparator.
         /// </summary>
-        public const string DataDirsVariable = "DATENVERZEICHNISSE";
+        private const string DataDirsVariable = "DATENVERZEICHNISSE";
 
         private string dateiname;
 

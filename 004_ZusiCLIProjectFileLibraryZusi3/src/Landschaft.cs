@@ -1,5 +1,4 @@
 using System;
-using System.Xml;
 using System.Xml.Serialization;
 
 namespace ZusiCLIProject.FileLibrary.Zusi3
@@ -12,9 +11,6 @@ namespace ZusiCLIProject.FileLibrary.Zusi3
     {
         private Animation[] animationen;
 
-        private XmlAttribute[] attributes;
-        private XmlElement[] elements;
-
         [XmlElement("Animation")]
         public Animation[] Animationen
         {
@@ -22,47 +18,16 @@ namespace ZusiCLIProject.FileLibrary.Zusi3
             set { animationen = value; }
         }
 
-        [XmlAnyAttribute]
-        public XmlAttribute[] Attributes
-        {
-            get { return attributes; }
-            set { attributes = value; }
-        }
-
-        [XmlAnyElement]
-        public XmlElement[] Elements
-        {
-            get { return elements; }
-            set { elements = value; }
-        }
-
         [Serializable]
         public class Animation
         {
             private string aniBeschreibung;
-
-            private XmlAttribute[] attributes;
-            private XmlElement[] elements;
 
             [XmlAttribute("AniBeschreibung")]
             public string AniBeschreibung
             {
                 get { return aniBeschreibung; }
                 set { aniBeschreibung = value; }
-            }
-
-            [XmlAnyAttribute]
-            public XmlAttribute[] Attributes
-            {
-                get { return attributes; }
-                set { attributes = value; }
-            }
-
-            [XmlAnyElement]
-            public XmlElement[] Elements
-            {
-                get { return elements; }
-                set { elements = value; }
             }
         }
     }

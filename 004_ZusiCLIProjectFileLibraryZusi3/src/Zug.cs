@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using System.Xml;
 using System.Xml.Serialization;
 
 namespace ZusiCLIProject.FileLibrary.Zusi3
@@ -13,28 +12,11 @@ namespace ZusiCLIProject.FileLibrary.Zusi3
     {
         private FahrplanEintrag[] eintraege;
 
-        private XmlAttribute[] attributes;
-        private XmlElement[] elements;
-
         [XmlElement("FahrplanEintrag")]
         public FahrplanEintrag[] Eintraege
         {
             get { return eintraege; }
             set { eintraege = value; }
-        }
-
-        [XmlAnyAttribute]
-        public XmlAttribute[] Attributes
-        {
-            get { return attributes; }
-            set { attributes = value; }
-        }
-
-        [XmlAnyElement]
-        public XmlElement[] Elements
-        {
-            get { return elements; }
-            set { elements = value; }
         }
 
         /// <summary>
@@ -48,9 +30,6 @@ namespace ZusiCLIProject.FileLibrary.Zusi3
             private DateTime abf;
             private int fplEintrag;
             private int fzgVerbandAktion;
-
-            private XmlAttribute[] attributes;
-            private XmlElement[] elements;
 
             [XmlAttribute("Betrst")]
             public string Betrst
@@ -101,20 +80,6 @@ namespace ZusiCLIProject.FileLibrary.Zusi3
             {
                 get { return fzgVerbandAktion; }
                 set { fzgVerbandAktion = value; }
-            }
-
-            [XmlAnyAttribute]
-            public XmlAttribute[] Attributes
-            {
-                get { return attributes; }
-                set { attributes = value; }
-            }
-
-            [XmlAnyElement]
-            public XmlElement[] Elements
-            {
-                get { return elements; }
-                set { elements = value; }
             }
         }
     }

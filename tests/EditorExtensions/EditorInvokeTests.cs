@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions;
 using Xunit;
+using static ZusiCLIProject.Tests.EditorExtensions.EditorTrees;
 
 namespace ZusiCLIProject.Tests.EditorExtensions
 {
@@ -12,9 +13,6 @@ namespace ZusiCLIProject.Tests.EditorExtensions
     /// </summary>
     public class EditorInvokeTests
     {
-        private const string Title = "Zusi 3D-Editor [Strecke.st3, Land.ls3]";
-        private static readonly int Self = Process.GetCurrentProcess().Id;
-
         private static EditorInvoke Listening(out Func<int> events)
         {
             var invoke = new EditorInvoke(Self, new ImmediateContext());
@@ -29,7 +27,7 @@ namespace ZusiCLIProject.Tests.EditorExtensions
         {
             using (var trees = new EditorTrees())
             {
-                trees.Publish(Self, EditorTrees.MainWindow(Title, "", "Element Nr. 10", "Gruppe A", "Element Nr. 11"));
+                trees.Publish(Self, MainWindow(Title, "", "Element Nr. 10", "Gruppe A", "Element Nr. 11"));
                 EditorInvoke invoke = Listening(out var events);
                 invoke.Refresh(true);
                 Assert.Equal(15.0, invoke.SelectedLaenge, 6);
@@ -40,7 +38,7 @@ namespace ZusiCLIProject.Tests.EditorExtensions
 
                 invoke.Refresh(false);
                 Assert.Equal(1, events());
-                trees.Publish(Self, EditorTrees.MainWindow(Title, "", "Element Nr. 11"));
+                trees.Publish(Self, MainWindow(Title, "", "Element Nr. 11"));
                 invoke.Refresh(false);
                 Assert.Equal(10.0, invoke.SelectedLaenge, 6);
                 Assert.Equal(2, events());
@@ -52,7 +50,7 @@ namespace ZusiCLIProject.Tests.EditorExtensions
         {
             using (var trees = new EditorTrees())
             {
-                trees.Publish(Self, EditorTrees.MainWindow(Title, "", "Element Nr. 11"));
+                trees.Publish(Self, MainWindow(Title, "", "Element Nr. 11"));
                 var invoke = new EditorInvoke(Self, new ImmediateContext());
                 invoke.Refresh(true);
                 Assert.Equal(0.0, invoke.SelectedLaenge);
@@ -65,7 +63,7 @@ namespace ZusiCLIProject.Tests.EditorExtensions
         {
             using (var trees = new EditorTrees())
             {
-                trees.Publish(Self, EditorTrees.MainWindow(Title, "", "Element Nr. 10"));
+                trees.Publish(Self, MainWindow(Title, "", "Element Nr. 10"));
                 EditorInvoke invoke = Listening(out var events);
                 invoke.Refresh(true);
                 Assert.Equal(5.0, invoke.SelectedLaenge, 6);
@@ -87,7 +85,7 @@ namespace ZusiCLIProject.Tests.EditorExtensions
         {
             using (var trees = new EditorTrees())
             {
-                trees.Publish(Self, EditorTrees.MainWindow(Title, "", "Element Nr. 10"));
+                trees.Publish(Self, MainWindow(Title, "", "Element Nr. 10"));
                 EditorInvoke invoke = Listening(out var events);
                 invoke.Refresh(true);
                 Assert.Equal("Land.ls3", invoke.Ls3DateiName);

@@ -13,6 +13,11 @@ namespace ZusiCLIProject.Tests.EditorExtensions
     /// </summary>
     public sealed class EditorTrees : IDisposable
     {
+        public const string Title = "Zusi 3D-Editor [Strecke.st3, Land.ls3]";
+
+        /// <summary>The test process, which publishes trees under its own id to play the editor.</summary>
+        public static readonly int Self = Process.GetCurrentProcess().Id;
+
         private readonly string oldFolder = Environment.GetEnvironmentVariable("ZUSI_UIA_DIR");
 
         public EditorTrees()

@@ -6,6 +6,7 @@ using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions;
 using Xunit;
+using static ZusiCLIProject.Tests.EditorExtensions.EditorTrees;
 
 namespace ZusiCLIProject.Tests.EditorExtensions
 {
@@ -15,8 +16,6 @@ namespace ZusiCLIProject.Tests.EditorExtensions
     /// </summary>
     public class HelperFormTests
     {
-        private const string Title = "Zusi 3D-Editor [Strecke.st3, Land.ls3]";
-        private static readonly int Self = Process.GetCurrentProcess().Id;
         private const string SignalFile = @"Signals\Deutschland\Signalbeschriftung\Sigbeschr_Buchstabe.signal.xml";
 
         private static T Open<T>() where T : Form => Application.OpenForms.OfType<T>().SingleOrDefault(f => !f.IsDisposed);
@@ -40,7 +39,7 @@ namespace ZusiCLIProject.Tests.EditorExtensions
             {
                 using (var trees = new EditorTrees())
                 {
-                    trees.Publish(Self, EditorTrees.MainWindow(Title, BefehlsDialog("1A2")));
+                    trees.Publish(Self, MainWindow(Title, BefehlsDialog("1A2")));
                     var invoke = new EditorInvoke(Self, new ImmediateContext());
                     invoke.Refresh(true);
                     BefehlsIdErmittlen form = Open<BefehlsIdErmittlen>();
@@ -60,7 +59,7 @@ namespace ZusiCLIProject.Tests.EditorExtensions
                         invoke.Refresh(false);
                         Assert.Matches("Name=\"Test\" Invoked=\"1\"", trees.Read(Self));
 
-                        trees.Publish(Self, EditorTrees.MainWindow(Title));
+                        trees.Publish(Self, MainWindow(Title));
                         invoke.Refresh(false);
                         Assert.True(form.IsDisposed);
                     }
@@ -111,7 +110,7 @@ namespace ZusiCLIProject.Tests.EditorExtensions
             {
                 using (var trees = new EditorTrees())
                 {
-                    trees.Publish(Self, EditorTrees.MainWindow(Title, Assistent(100, "Tafelausführung", "Kennbuchstabe", "Kennbuchstabe + 2-stellige Gleisnummer"), "Element Nr. 12"));
+                    trees.Publish(Self, MainWindow(Title, Assistent(100, "Tafelausführung", "Kennbuchstabe", "Kennbuchstabe + 2-stellige Gleisnummer"), "Element Nr. 12"));
                     var invoke = new EditorInvoke(Self, new ImmediateContext());
                     invoke.Refresh(true);
                     SignalBeschriftung form = Open<SignalBeschriftung>();
@@ -131,7 +130,7 @@ namespace ZusiCLIProject.Tests.EditorExtensions
 
                         invoke.Refresh(false);
                         Assert.Equal(3, form.AssistentAuswahl.Length);
-                        trees.Publish(Self, EditorTrees.MainWindow(Title, Assistent(101, "Kennbuchstabe", "A", "B"), "Element Nr. 12"));
+                        trees.Publish(Self, MainWindow(Title, Assistent(101, "Kennbuchstabe", "A", "B"), "Element Nr. 12"));
                         invoke.Refresh(false);
                         Assert.Contains("Name=\"A\" Selected=\"true\"", trees.Read(Self));
                         Assert.Equal(new[] { "1", "2" }, form.AssistentAuswahl);
@@ -167,7 +166,7 @@ namespace ZusiCLIProject.Tests.EditorExtensions
                 using (var trees = new EditorTrees())
                 {
                     WriteTemplates(trees.Files);
-                    trees.Publish(Self, EditorTrees.MainWindow(Title, Assistent(100, "Bezeichnung", "Kennbuchstabe", "Signalnummer 1-stellig"), "Element Nr. 12"));
+                    trees.Publish(Self, MainWindow(Title, Assistent(100, "Bezeichnung", "Kennbuchstabe", "Signalnummer 1-stellig"), "Element Nr. 12"));
                     var invoke = new EditorInvoke(Self, new ImmediateContext());
                     invoke.Refresh(true);
                     SignalBeschriftung form = Open<SignalBeschriftung>();
@@ -197,7 +196,7 @@ namespace ZusiCLIProject.Tests.EditorExtensions
                         invoke.Refresh(false);
                         Assert.Contains("Name=\"Kennbuchstabe\" Selected=\"true\"", trees.Read(Self));
                         Assert.Empty(form.AssistentAuswahl);
-                        trees.Publish(Self, EditorTrees.MainWindow(Title, "", "Element Nr. 12"));
+                        trees.Publish(Self, MainWindow(Title, "", "Element Nr. 12"));
                         invoke.Refresh(false);
                         Assert.True(form.IsDisposed);
                         Assert.False(File.Exists(trees.Files.Dir + "/" + SignalFile.Replace('\\', '/')));

@@ -3,14 +3,12 @@ using System.Diagnostics;
 using System.Windows.Forms;
 using ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions;
 using Xunit;
+using static ZusiCLIProject.Tests.EditorExtensions.EditorTrees;
 
 namespace ZusiCLIProject.Tests.EditorExtensions
 {
     public class LaengeOverlayTests
     {
-        private const string Title = "Zusi 3D-Editor [Strecke.st3, Land.ls3]";
-        private static readonly int Self = Process.GetCurrentProcess().Id;
-
         [Fact]
         public void Settings_FollowTheEditorsFocusAndReachTheFinder()
         {
@@ -18,7 +16,7 @@ namespace ZusiCLIProject.Tests.EditorExtensions
             {
                 using (var trees = new EditorTrees())
                 {
-                    string focused = EditorTrees.MainWindow(Title, "", "Element Nr. 11");
+                    string focused = MainWindow(Title, "", "Element Nr. 11");
                     trees.Publish(Self, focused);
                     var finder = new EditorFindAndInvoke();
                     var invoke = new EditorInvoke(Self, new ImmediateContext());

@@ -8,13 +8,12 @@ using System.Threading;
 using System.Windows.Forms;
 using ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions;
 using Xunit;
+using static ZusiCLIProject.Tests.EditorExtensions.EditorTrees;
 
 namespace ZusiCLIProject.Tests.EditorExtensions
 {
     public class ProgramTests
     {
-        private const string Title = "Zusi 3D-Editor [Strecke.st3, Land.ls3]";
-
         /// <summary>Starts the editor stand-in, its output going to a file, and returns the id of the
         /// process that published the tree.</summary>
         internal static int StartEditor(EditorTrees trees, string name, string tree, List<int> started)
@@ -45,15 +44,15 @@ namespace ZusiCLIProject.Tests.EditorExtensions
             {
                 try
                 {
-                    StartEditor(trees, "a", EditorTrees.MainWindow(Title, "", "Element Nr. 10", "Element Nr. 11"), started);
-                    int b = StartEditor(trees, "b", EditorTrees.MainWindow(Title, "", "Element Nr. 11"), started);
+                    StartEditor(trees, "a", MainWindow(Title, "", "Element Nr. 10", "Element Nr. 11"), started);
+                    int b = StartEditor(trees, "b", MainWindow(Title, "", "Element Nr. 11"), started);
                     MethodInfo main = typeof(LaengeOverlay).Assembly.GetType("ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions.Program").GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static);
                     ManualResetEvent ended = UiThread.Start(() => main.Invoke(null, null));
 
                     Assert.True(EditorTrees.WaitFor(() => Overlays().Select(o => o.Controls[0].Text).OrderBy(t => t).SequenceEqual(new[] { "10.00 m", "15.00 m" }), 30));
                     Assert.Equal(new[] { "Zusi Editor Extensions", "Zusi Editor Extensions" }, Overlays().Select(o => o.Text));
 
-                    trees.Publish(b, EditorTrees.MainWindow(Title, "", "Element Nr. 10"));
+                    trees.Publish(b, MainWindow(Title, "", "Element Nr. 10"));
                     Assert.True(EditorTrees.WaitFor(() => Overlays().Any(o => o.Controls[0].Text == "5.00 m"), 10));
 
                     Kill(b);
