@@ -73,7 +73,6 @@ namespace System.Windows.Automation
         private readonly AutomationElement[] elements;
         internal AutomationElementCollection(IEnumerable<AutomationElement> elements) { this.elements = elements.ToArray(); }
         public int Count => elements.Length;
-        public AutomationElement this[int index] => elements[index];
         public void CopyTo(AutomationElement[] array, int index) => elements.CopyTo(array, index);
         public IEnumerator GetEnumerator() => elements.GetEnumerator();
     }
@@ -223,7 +222,6 @@ namespace System.Windows.Automation
 
         public string Name => Text("Name");
         public string ClassName => Text("ClassName");
-        public string AutomationId => Text("AutomationId");
         public int ProcessId => (int)element.GetPropertyValue(AutomationElement.ProcessIdProperty, true);
         public int NativeWindowHandle => (int)Number("Handle");
         public Rect BoundingRectangle => new Rect(Number("X"), Number("Y"), Number("Width"), Number("Height"));
