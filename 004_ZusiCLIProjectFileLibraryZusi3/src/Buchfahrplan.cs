@@ -2329,6 +2329,11 @@ namespace ZusiCLIProject.FileLibrary.Zusi3
             b.spMax = this.spMax;
             b.Zuglauf = this.Zuglauf;
             b.Zeilen = this.Zeilen;
+            b.Wirbelstrombremse = this.Wirbelstrombremse;
+            b.LaengeLoks = this.LaengeLoks;
+            b.Verkehrstage = this.Verkehrstage;
+            b.MindestAchsenGebremst = this.MindestAchsenGebremst;
+            b.Grenzlast = this.Grenzlast;
             // toCopy starts at startIndex and reference keeps rows 0..startIndex. The row at
             // startIndex appears in both: here as a fresh copy, in the new timetable as the
             // original object.
@@ -2336,12 +2341,12 @@ namespace ZusiCLIProject.FileLibrary.Zusi3
             Array.Copy(Zeilen, startIndex, toCopy, 0, toCopy.Length);
             FplZeile[] reference = new FplZeile[startIndex + 1];
             Array.Copy(Zeilen, 0, reference, 0, reference.Length);
-            foreach (var t in Zeilen)
+            foreach (var t in toCopy)
             {
                 if (t.Fplkm == null)
                     continue;
-                // The new kmStart is the first km found in the whole original timetable, with the
-                // new km taken after a jump.
+                // The new kmStart is the first km found from the split row on, with the new km
+                // taken after a jump.
                 if(t.Fplkm.HasKmSprung)
                     b.kmStart = t.Fplkm.FplkmNeu;
                 else

@@ -177,16 +177,38 @@ namespace ZusiCLIProject.Tests.FileLibrary
             Assert.Null(bf.Zeilen[2].FplAbf);
         }
 
-        [Fact]
-        public void Outsource_SplitsAtTheRowAndCarriesSpeedAndKm()
+        private const string HeaderMarks = "MBrh=\"1.2\" Verkehrstage=\"Mo-Fr\" Grenzlast=\"1\" MindestAchsenGebremst=\"1\" Wirbelstrombremse=\"1\" LaengeLoks=\"19.5\"";
+
+        private static void AssertHeaderMarks(Buchfahrplan b)
         {
-            Buchfahrplan bf = Read(Timetable("RE", "1", "Aheim - Cdorf", DreiHalte));
+            Assert.Equal("Mo-Fr", b.Verkehrstage);
+            Assert.True(b.Grenzlast && b.MindestAchsenGebremst && b.Wirbelstrombremse);
+            Assert.Equal(19.5f, b.LaengeLoks);
+        }
+
+        [Fact]
+        public void Outsource_SplitsAtTheRowAndCarriesSpeedKmAndHeader()
+        {
+            string zeilen = DreiHalte + "<FplZeile FplLaufweg=\"9500\"><Fplkm km=\"21.8\" FplSprung=\"1\" FplkmNeu=\"20.5\"/></FplZeile>\n" + Zeile(12000, 23f, "Dstadt", "08:15", null);
+            string xml = Timetable("RE", "1", "Aheim - Dstadt", zeilen).Replace("MBrh=\"1.2\"", HeaderMarks);
+            Buchfahrplan bf = Read(xml);
             Buchfahrplan second = bf.Outsource(2);
             Assert.Equal(3, bf.Zeilen.Length);
-            Assert.Equal(new[] { "Bstadt", "Cdorf" }, second.Zeilen.Select(z => z.FplName.FplNameText));
+            Assert.Equal(new[] { "Bstadt", "Cdorf", null, "Dstadt" }, second.Zeilen.Select(z => z.FplName?.FplNameText));
             Assert.Equal(27.78f, second.Zeilen[0].FplvMax.vMax);
             Assert.Equal("Bstadt", bf.Zeilen[2].FplName.FplNameText);
-            Assert.Equal(12.3f, second.kmStart);
+            Assert.Equal(17.3f, second.kmStart);
+            Assert.Contains("Start: km 17.3", second.ToDebugString(false, false, false, false));
+            AssertHeaderMarks(bf);
+            AssertHeaderMarks(second);
+
+            second = Read(xml).Outsource(1);
+            Assert.Equal(17.3f, second.kmStart);
+            Assert.Equal(17.3f, second.Zeilen[0].Fplkm.km);
+
+            second = Read(xml).Outsource(4);
+            Assert.Equal(20.5f, second.kmStart);
+            Assert.Contains("Start: km 20.5", second.ToDebugString(false, false, false, false));
         }
 
         [Fact]
@@ -195,7 +217,7 @@ namespace ZusiCLIProject.Tests.FileLibrary
             string zeilen = Zeile(0, 0, "Aheim", null, "08:00") + Zeile(1, 1, "Bstadt", "08:05", "08:06") + Zeile(2, 2, "Xdorf", "08:08", "08:09")
                 + Zeile(3, 3, "Cdorf", "08:10", "08:11") + Zeile(4, 4, "Ydorf", "08:13", "08:14") + Zeile(5, 5, "Dstadt", "08:20", null);
             Zusi z;
-            using (Stream s = TestFiles.Xml(Timetable("RB", "1_2_3", "Aheim - Bstadt - Cdorf - Dstadt", zeilen)))
+            using (Stream s = TestFiles.Xml(Timetable("RB", "1_2_3", "Aheim - Bstadt - Cdorf - Dstadt", zeilen).Replace("MBrh=\"1.2\"", HeaderMarks)))
                 z = Zusi.Deserialize(s);
 
             Buchfahrplan.SplitBuchfpl(z);
@@ -205,6 +227,9 @@ namespace ZusiCLIProject.Tests.FileLibrary
             Assert.Equal("Bstadt", z.Buchfahrplaene[1].Zeilen[0].FplName.FplNameText);
             Assert.Equal("Cdorf", z.Buchfahrplaene[1].Zeilen.Last().FplName.FplNameText);
             Assert.Equal("Cdorf", z.Buchfahrplaene[2].Zeilen[0].FplName.FplNameText);
+            Assert.Equal(new[] { 0f, 1f, 3f }, z.Buchfahrplaene.Select(b => b.kmStart));
+            foreach (Buchfahrplan b in z.Buchfahrplaene)
+                AssertHeaderMarks(b);
         }
 
         [Fact]
