@@ -100,6 +100,7 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
             this.ContextMenuStrip = this.contextMenu;
             this.Controls.Add(this.lblLaenge);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedToolWindow;
+            this.ControlBox = false;
             this.MaximizeBox = false;
             this.MinimizeBox = false;
             this.Name = "LaengeOverlay";

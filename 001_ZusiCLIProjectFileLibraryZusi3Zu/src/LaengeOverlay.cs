@@ -16,12 +16,17 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
         public LaengeOverlay()
         {
             InitializeComponent();
+            ShowSettings();
+            TopMost = Settings.Default.TopMost;
+        }
+
+        private void ShowSettings()
+        {
             menuTopMost.Checked = Settings.Default.TopMost;
             menuAutoTopMost.Checked = Settings.Default.AutoTopMost;
             menuAutoHide.Checked = Settings.Default.AutoHide;
             menuAutoCopy.Checked = Settings.Default.AutoCopy;
             menuAutoBeep.Checked = Settings.Default.AutoBeep;
-            TopMost = Settings.Default.TopMost;
         }
 
         public SynchronizationContext SynchronizationContext { get; set; }
@@ -84,20 +89,30 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
                 Show();
         }
 
+        /// <summary>
+        /// Writes only the clicked item's setting, so switches made in other overlays stay, and
+        /// then lets every overlay of the finder show and apply the settings.
+        /// </summary>
         private void menuSetting_Click(object sender, EventArgs e)
         {
-            Settings.Default.TopMost = menuTopMost.Checked;
-            Settings.Default.AutoTopMost = menuAutoTopMost.Checked;
-            Settings.Default.AutoHide = menuAutoHide.Checked;
-            Settings.Default.AutoCopy = menuAutoCopy.Checked;
-            Settings.Default.AutoBeep = menuAutoBeep.Checked;
+            if (sender == menuTopMost) Settings.Default.TopMost = menuTopMost.Checked;
+            else if (sender == menuAutoTopMost) Settings.Default.AutoTopMost = menuAutoTopMost.Checked;
+            else if (sender == menuAutoHide) Settings.Default.AutoHide = menuAutoHide.Checked;
+            else if (sender == menuAutoCopy) Settings.Default.AutoCopy = menuAutoCopy.Checked;
+            else if (sender == menuAutoBeep) Settings.Default.AutoBeep = menuAutoBeep.Checked;
             Settings.Default.Save();
-            if (ContextMenueOptions != null)
-            {
-                ContextMenueOptions.AutoHide = Settings.Default.AutoHide;
-                ContextMenueOptions.BeepDebugging = Settings.Default.AutoBeep;
-            }
             ApplyFocus();
+            if (ContextMenueOptions == null) return;
+            ContextMenueOptions.AutoHide = Settings.Default.AutoHide;
+            ContextMenueOptions.BeepDebugging = Settings.Default.AutoBeep;
+            foreach (var process in ContextMenueOptions.Processes)
+            {
+                LaengeOverlay overlay = process.LaengeOverlay;
+                // Overlays of editors that have exited are closed already.
+                if (overlay == null || overlay == this || overlay.IsDisposed) continue;
+                overlay.ShowSettings();
+                overlay.ApplyFocus();
+            }
         }
 
         private void menuBeenden_Click(object sender, EventArgs e)

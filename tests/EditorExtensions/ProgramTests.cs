@@ -36,6 +36,11 @@ namespace ZusiCLIProject.Tests.EditorExtensions
         /// <summary>The open overlays of the editors that the tests started; other editors may run beside them.</summary>
         private static LaengeOverlay[] Overlays() => Application.OpenForms.OfType<LaengeOverlay>().Where(f => !f.IsDisposed && File.Exists(Path.Combine(Environment.GetEnvironmentVariable("ZUSI_UIA_DIR"), f.EditorInvoke.Interface.ProcessId + ".xml"))).ToArray();
 
+        private static bool Ticked(LaengeOverlay overlay, string item) => ((ToolStripMenuItem)overlay.ContextMenuStrip.Items[item]).Checked;
+
+        private static void Set(LaengeOverlay overlay, string item, bool value) =>
+            overlay.Invoke((Action)(() => { if (Ticked(overlay, item) != value) overlay.ContextMenuStrip.Items[item].PerformClick(); }));
+
         [Fact]
         public void Program_ShowsOneOverlayPerEditorWithItsSelectedLengthUntilEnded()
         {
@@ -54,6 +59,27 @@ namespace ZusiCLIProject.Tests.EditorExtensions
 
                     trees.Publish(b, MainWindow(Title, "", "Element Nr. 10"));
                     Assert.True(EditorTrees.WaitFor(() => Overlays().Any(o => o.Controls[0].Text == "5.00 m"), 10));
+                    Assert.All(Overlays(), o => Assert.False(o.ControlBox));
+
+                    // A setting switched in one overlay keeps the one switched in the other, and both overlays show and apply them.
+                    LaengeOverlay overlayB = Overlays().Single(o => o.EditorInvoke.Interface.ProcessId == b), overlayA = Overlays().Single(o => o != overlayB);
+                    trees.Publish(b, MainWindow(Title, "", "Element Nr. 10").Replace(" Focused=\"true\"", ""));
+                    Assert.True(EditorTrees.WaitFor(() => !overlayB.EditorInvoke.IsFocused, 10));
+                    bool copy = Ticked(overlayA, "menuAutoCopy"), hide = Ticked(overlayA, "menuAutoHide");
+                    try
+                    {
+                        Set(overlayB, "menuAutoCopy", true);
+                        Set(overlayA, "menuAutoHide", true);
+                        Assert.All(new[] { overlayA, overlayB }, o => Assert.True(Ticked(o, "menuAutoCopy") && Ticked(o, "menuAutoHide")));
+                        Assert.False(overlayB.Visible);
+                        Assert.True(overlayA.Visible);
+                    }
+                    finally
+                    {
+                        Set(overlayA, "menuAutoCopy", copy);
+                        Set(overlayA, "menuAutoHide", hide);
+                    }
+                    Assert.True(overlayB.Visible);
 
                     Kill(b);
                     Assert.True(EditorTrees.WaitFor(() => Overlays().Length == 1, 20));
