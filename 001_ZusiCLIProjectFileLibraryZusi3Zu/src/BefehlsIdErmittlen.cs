@@ -168,13 +168,13 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
                 // leaves 0, so no button in those groups gets checked.
                 if (z2 == 14) tmpZ2 = 802;
                 else if (z2 == 13) tmpZ2 = 786;
-                if (z2 == 12) tmpZ2 = 290;
+                if (z2 == 12) tmpZ2 = 34;
                 if (z2 == 11) tmpZ2 = 562;
                 if (z2 == 10) tmpZ2 = 546;
                 if (z2 == 9) tmpZ2 = 530;
                 if (z2 == 8) tmpZ2 = 801;
                 else if (z2 == 7) tmpZ2 = 785;
-                if (z2 == 6) tmpZ2 = 545;
+                if (z2 == 6) tmpZ2 = 33;
                 if (z2 == 5) tmpZ2 = 561;
                 if (z2 == 4) tmpZ2 = 545;
                 if (z2 == 3) tmpZ2 = 289;

@@ -79,7 +79,7 @@ namespace ZusiCLIProject.Tests.EditorExtensions
                 using (var form = new BefehlsIdErmittlen())
                 {
                     form.Show();
-                    foreach (int id in new[] { 0x101, 0x10203, 0x4000507, 0x5010E12, 0xB01, 0xD05 })
+                    foreach (int id in new[] { 0x101, 0x10203, 0x4000507, 0x5010E12, 0x601, 0xB01, 0xC01, 0xD05 })
                     {
                         form.CurrentTextInputId = id;
                         Assert.Equal(id, form.CurrentRadioButtonId);
