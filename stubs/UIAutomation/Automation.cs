@@ -18,8 +18,6 @@ namespace System.Windows.Automation
     {
         Element = 1,
         Children = 2,
-        Descendants = 4,
-        Subtree = 7,
     }
 
     public class AutomationIdentifier
@@ -129,11 +127,8 @@ namespace System.Windows.Automation
         {
             var found = new List<AutomationElement>();
             if ((scope & TreeScope.Element) != 0 && condition.Matches(this)) found.Add(this);
-            IEnumerable<AutomationElement> children = Children();
-            if ((scope & TreeScope.Descendants) != 0)
-                found.AddRange(children.SelectMany(c => c.FindAll(TreeScope.Subtree, condition).Cast<AutomationElement>()));
-            else if ((scope & TreeScope.Children) != 0)
-                found.AddRange(children.Where(condition.Matches));
+            if ((scope & TreeScope.Children) != 0)
+                found.AddRange(Children().Where(condition.Matches));
             return new AutomationElementCollection(found);
         }
 
