@@ -45,6 +45,13 @@ namespace ZusiCLIProject.Tests.FileLibrary
                     files.Write(@"Input\" + name + ".timetable.xml", Timetable("RE", new string(name.SkipWhile(char.IsLetter).TakeWhile(char.IsDigit).ToArray()), "Aheim - Cdorf", DreiHalte));
                 files.Write("Zuggattungsnummern.csv", "RE;3000;3999" + Environment.NewLine);
                 files.Write("Translation_English.txt", "Buchfahrplan.Header.Strecke = Route" + Environment.NewLine);
+                // System.Drawing opens the X display once per process and keeps it. Inside the test
+                // host Xvfb now and then drops a new connection, so the display is opened here first.
+                for (int i = 0; ; i++)
+                {
+                    try { using (System.Drawing.Graphics.FromHwnd(IntPtr.Zero)) break; }
+                    catch (NotSupportedException) when (i < 10) { System.Threading.Thread.Sleep(100); }
+                }
                 try
                 {
                     Directory.SetCurrentDirectory(files.Dir);
