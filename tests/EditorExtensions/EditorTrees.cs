@@ -4,6 +4,8 @@ using System.Diagnostics;
 using System.Runtime.ExceptionServices;
 using System.IO;
 using System.Threading;
+using System.Windows.Forms;
+using ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions;
 
 namespace ZusiCLIProject.Tests.EditorExtensions
 {
@@ -61,6 +63,12 @@ namespace ZusiCLIProject.Tests.EditorExtensions
         }
 
         public string Read(int processId) => File.ReadAllText(Path.Combine(Folder, processId + ".xml"));
+
+        public static bool Ticked(LaengeOverlay overlay, string item) => ((ToolStripMenuItem)overlay.ContextMenuStrip.Items[item]).Checked;
+
+        /// <summary>Clicks the overlay's menu item, on the overlay's thread, where its tick differs from the value.</summary>
+        public static void Set(LaengeOverlay overlay, string item, bool value) =>
+            overlay.Invoke((Action)(() => { if (Ticked(overlay, item) != value) overlay.ContextMenuStrip.Items[item].PerformClick(); }));
 
         public static bool WaitFor(Func<bool> condition, int seconds)
         {

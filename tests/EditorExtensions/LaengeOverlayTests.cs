@@ -21,21 +21,16 @@ namespace ZusiCLIProject.Tests.EditorExtensions
                     var finder = new EditorFindAndInvoke();
                     var invoke = new EditorInvoke(Self, new ImmediateContext());
                     var overlay = new LaengeOverlay() { SynchronizationContext = new ImmediateContext(), ContextMenueOptions = finder, EditorInvoke = invoke };
-                    ToolStripItemCollection items = overlay.ContextMenuStrip.Items;
                     var settings = new[] { "menuTopMost", "menuAutoTopMost", "menuAutoHide", "menuAutoCopy", "menuAutoBeep" };
-                    bool[] before = Array.ConvertAll(settings, n => ((ToolStripMenuItem)items[n]).Checked);
-                    void Set(string name, bool value)
-                    {
-                        if (((ToolStripMenuItem)items[name]).Checked != value) items[name].PerformClick();
-                    }
+                    bool[] before = Array.ConvertAll(settings, n => Ticked(overlay, n));
                     try
                     {
                         overlay.Show();
-                        Set("menuTopMost", false);
-                        Set("menuAutoTopMost", true);
-                        Set("menuAutoHide", true);
-                        Set("menuAutoBeep", true);
-                        Set("menuAutoCopy", true);
+                        Set(overlay, "menuTopMost", false);
+                        Set(overlay, "menuAutoTopMost", true);
+                        Set(overlay, "menuAutoHide", true);
+                        Set(overlay, "menuAutoBeep", true);
+                        Set(overlay, "menuAutoCopy", true);
                         Assert.True(finder.AutoHide);
                         Assert.True(finder.BeepDebugging);
 
@@ -50,9 +45,9 @@ namespace ZusiCLIProject.Tests.EditorExtensions
                         Assert.False(overlay.TopMost);
                         Assert.False(overlay.Visible);
 
-                        Set("menuAutoHide", false);
-                        Set("menuTopMost", true);
-                        Set("menuAutoBeep", false);
+                        Set(overlay, "menuAutoHide", false);
+                        Set(overlay, "menuTopMost", true);
+                        Set(overlay, "menuAutoBeep", false);
                         Assert.True(overlay.Visible);
                         Assert.True(overlay.TopMost);
                         Assert.False(finder.AutoHide);
@@ -60,7 +55,7 @@ namespace ZusiCLIProject.Tests.EditorExtensions
                     }
                     finally
                     {
-                        for (int i = 0; i < settings.Length; i++) Set(settings[i], before[i]);
+                        for (int i = 0; i < settings.Length; i++) Set(overlay, settings[i], before[i]);
                         overlay.Close();
                     }
                 }

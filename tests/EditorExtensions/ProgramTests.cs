@@ -36,11 +36,6 @@ namespace ZusiCLIProject.Tests.EditorExtensions
         /// <summary>The open overlays of the editors that the tests started; other editors may run beside them.</summary>
         private static LaengeOverlay[] Overlays() => Application.OpenForms.OfType<LaengeOverlay>().Where(f => !f.IsDisposed && File.Exists(Path.Combine(Environment.GetEnvironmentVariable("ZUSI_UIA_DIR"), f.EditorInvoke.Interface.ProcessId + ".xml"))).ToArray();
 
-        private static bool Ticked(LaengeOverlay overlay, string item) => ((ToolStripMenuItem)overlay.ContextMenuStrip.Items[item]).Checked;
-
-        private static void Set(LaengeOverlay overlay, string item, bool value) =>
-            overlay.Invoke((Action)(() => { if (Ticked(overlay, item) != value) overlay.ContextMenuStrip.Items[item].PerformClick(); }));
-
         [Fact]
         public void Program_ShowsOneOverlayPerEditorWithItsSelectedLengthUntilEnded()
         {
