@@ -322,9 +322,9 @@ namespace ZusiCLIProject.EntryPoints
                     Anhoeher = true;
                 if (input.UmotIst > 465)
                     Ahoeher = true;
-                if (input.IoberIst > 3500)
+                if (input.ImotIst > 3500)
                     Anhoeher = true;
-                if (input.IoberIst > 3430)
+                if (input.ImotIst > 3430)
                     Ahoeher = true;
 
                 // Wheel slip only blocks stepping up; it does not force a step down.

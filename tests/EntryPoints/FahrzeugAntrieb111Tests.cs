@@ -161,6 +161,7 @@ namespace ZusiCLIProject.Tests.EntryPoints
             Assert.False(Run(100, 225, 3351).AufSchuetz);
             Assert.True(Run(100, 225, 3349).AufSchuetz);
             Assert.True(Run(100, 500, 2901).AbSchuetz);
+            Assert.False(Run(100, 100, 3450).AufSchuetz);
             Assert.True(Run(430, 100, 100, stoer: true).AufSchuetz);
             Assert.False(Run(430, 100, 100, stoer: true).AbSchuetz);
 
