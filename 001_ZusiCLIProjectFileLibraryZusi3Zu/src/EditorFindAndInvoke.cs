@@ -57,7 +57,7 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
                 }
                 // Cleared only after the loop exits, which is what StopAndWait polls for.
                 IsRunning = false;
-            });
+            }) { IsBackground = true };
             Thread.Start();
         }
 
@@ -137,12 +137,13 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
                     // every BigTicksPerSmallTicks cycles. With 100 and 150 ms that is about every
                     // 15 s.
                     int i = 0;
-                    if (ZeroNext) i = 0;
-                    ZeroNext = false;
                     // Also ends when the editor process exits, after which the overlay is told to
                     // close.
                     while (BoundInvoker != null && Thread != null && !BoundInvoker.Interface.Process.HasExited)
                     {
+                        // AwaitBigRefresh makes this cycle a full one.
+                        if (ZeroNext) i = 0;
+                        ZeroNext = false;
                         try
                         {
                             BoundInvoker.Refresh(i == 0);
@@ -164,7 +165,7 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
                     }
                     if (BoundInvoker != null) BoundInvoker.PostCloseWindowCommand();
                     IsRunning = false;
-                });
+                }) { IsBackground = true };
                 Thread.Start();
             }
 

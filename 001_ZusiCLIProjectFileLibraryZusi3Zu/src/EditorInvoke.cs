@@ -357,13 +357,14 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
                 {
                     oldSelection = currentBufferedSelection;
                     // Each element counts as the straight distance between its green and blue
-                    // ends. For example, (0,0,0) to (3,4,0) gives 5. Entries that do not parse add
-                    // 0.
+                    // ends. For example, (0,0,0) to (3,4,0) gives 5. Entries that do not parse, or
+                    // whose element is missing from the loaded route file, add 0.
                     SelectedLaenge = currentBufferedSelection.Sum(str1 =>
                     {
                         if (int.TryParse(str1.Replace("Element Nr. ", ""), out int newId) && StreckenDatei != null && StreckenDatei.Strecken != null)
                         {
                             Strecke.Element selectedElement = StreckenDatei.Strecken[0].Get_ElementById(newId);
+                            if (selectedElement == null) return 0;
                             return Math.Sqrt((selectedElement.GreenLocation.X - selectedElement.BlueLocation.X) * (selectedElement.GreenLocation.X - selectedElement.BlueLocation.X) +
                                 (selectedElement.GreenLocation.Y - selectedElement.BlueLocation.Y) * (selectedElement.GreenLocation.Y - selectedElement.BlueLocation.Y) +
                                 (selectedElement.GreenLocation.Z - selectedElement.BlueLocation.Z) * (selectedElement.GreenLocation.Z - selectedElement.BlueLocation.Z));
@@ -443,7 +444,9 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
                 Ls3DateiFullPath = null;
                 // The watchers and loaded data are cleared together with the paths, so no state
                 // from an earlier title survives.
+                streckenWatcher?.Dispose();
                 streckenWatcher = null;
+                ls3Watcher?.Dispose();
                 ls3Watcher = null;
                 StreckenDatei = null;
                 Ls3Datei = null;
@@ -463,7 +466,9 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
                     StreckenDateiFullPath = null;
                     StreckenDateiRelativePath = null;
                     Ls3DateiFullPath = null;
+                    streckenWatcher?.Dispose();
                     streckenWatcher = null;
+                    ls3Watcher?.Dispose();
                     ls3Watcher = null;
                     StreckenDatei = null;
                     Ls3Datei = null;
@@ -475,7 +480,9 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
                     StreckenDateiFullPath = null;
                     StreckenDateiRelativePath = null;
                     Ls3DateiFullPath = null;
+                    streckenWatcher?.Dispose();
                     streckenWatcher = null;
+                    ls3Watcher?.Dispose();
                     ls3Watcher = null;
                     StreckenDatei = null;
                     Ls3Datei = null;

@@ -525,7 +525,8 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
                     // Any other char becomes its own "_"-delimited token. Only ASCII letters and
                     // digits appear as they are. Everything else, non-ASCII letters included,
                     // becomes a word or "Char" plus the UTF-32 code in hex, so '.' becomes
-                    // "Char2E". lastType is not changed here, so "A-B" gives "A_Minus_B".
+                    // "Char2E". lastType is cleared here, so the next glyph names its type
+                    // again: "A-B" gives "A_Minus_B" and "^A-^B" gives "Sup_A_Minus_Sup_B".
                     if(!string.IsNullOrEmpty(name) && !name.EndsWith("_"))
                     {
                         name += "_";
@@ -563,6 +564,7 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
                     }
 
                     name += "_";
+                    lastType = "";
 
                     continue;
 
@@ -632,7 +634,7 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
 
             // The file is the vertex buffer followed directly by the index buffer, with no header.
             // One quad writes 4×40 = 160 vertex bytes, then 6×2 = 12 index bytes.
-            using (var stream = File.OpenWrite(zusiDataDirs[0] + saveDirWithStartingSlash + "\\TextBasis\\" + filenamebeschriftung + ".lod1.lsb"))
+            using (var stream = File.Create(zusiDataDirs[0] + saveDirWithStartingSlash + "\\TextBasis\\" + filenamebeschriftung + ".lod1.lsb"))
             {
                 //write vertex buffer
                 var t_vertices = vertices;

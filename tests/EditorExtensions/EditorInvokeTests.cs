@@ -42,6 +42,11 @@ namespace ZusiCLIProject.Tests.EditorExtensions
                 invoke.Refresh(false);
                 Assert.Equal(10.0, invoke.SelectedLaenge, 6);
                 Assert.Equal(2, events());
+
+                // An element that the loaded route file lacks adds nothing.
+                trees.Publish(Self, MainWindow(Title, "", "Element Nr. 10", "Element Nr. 99"));
+                invoke.Refresh(false);
+                Assert.Equal(5.0, invoke.SelectedLaenge, 6);
             }
         }
 

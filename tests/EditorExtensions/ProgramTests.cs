@@ -55,6 +55,9 @@ namespace ZusiCLIProject.Tests.EditorExtensions
                     trees.Publish(b, MainWindow(Title, "", "Element Nr. 10"));
                     Assert.True(EditorTrees.WaitFor(() => Overlays().Any(o => o.Controls[0].Text == "5.00 m"), 10));
                     Assert.All(Overlays(), o => Assert.False(o.ControlBox));
+                    // The finder's threads keep no process alive once the program's loop has ended.
+                    EditorFindAndInvoke finder = Overlays()[0].ContextMenueOptions;
+                    Assert.True(finder.Thread.IsBackground && finder.Processes.All(p => p.Thread.IsBackground));
 
                     // A setting switched in one overlay keeps the one switched in the other, and both overlays show and apply them.
                     LaengeOverlay overlayB = Overlays().Single(o => o.EditorInvoke.Interface.ProcessId == b), overlayA = Overlays().Single(o => o != overlayB);
