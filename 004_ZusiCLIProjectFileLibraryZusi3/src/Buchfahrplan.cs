@@ -701,33 +701,33 @@ namespace ZusiCLIProject.FileLibrary.Zusi3
                         int[] saegeArray;
                         Size size = engine.CalcSize(s2006, false, out saegeArray);
                         Bitmap image = engine.CreateBitmap(s2006, false, size, saegeArray);
-                        using (FileStream png = File.Create("BuchfplTempResults\\" + name + ".2006.png")) image.Save(png, System.Drawing.Imaging.ImageFormat.Png);
+                        using (image) using (FileStream png = File.Create("BuchfplTempResults\\" + name + ".2006.png")) image.Save(png, System.Drawing.Imaging.ImageFormat.Png);
                         image = engine.CreateBitmap(s1979, false);
-                        using (FileStream png = File.Create("BuchfplTempResults\\" + name + ".1979.png")) image.Save(png, System.Drawing.Imaging.ImageFormat.Png);
+                        using (image) using (FileStream png = File.Create("BuchfplTempResults\\" + name + ".1979.png")) image.Save(png, System.Drawing.Imaging.ImageFormat.Png);
                         // Double sawteeth apply only to the 1965 output and are reset straight
                         // after.
                         engine.DoppelteSaegezaehne = true;
                         image = engine.CreateBitmap(s1965, false);
                         engine.DoppelteSaegezaehne = false;
-                        using (FileStream png = File.Create("BuchfplTempResults\\" + name + ".1965.png")) image.Save(png, System.Drawing.Imaging.ImageFormat.Png);
+                        using (image) using (FileStream png = File.Create("BuchfplTempResults\\" + name + ".1965.png")) image.Save(png, System.Drawing.Imaging.ImageFormat.Png);
                         image = engine.CreateBitmap(sAt, false);
-                        using (FileStream png = File.Create("BuchfplTempResults\\" + name + ".at.png")) image.Save(png, System.Drawing.Imaging.ImageFormat.Png);
+                        using (image) using (FileStream png = File.Create("BuchfplTempResults\\" + name + ".at.png")) image.Save(png, System.Drawing.Imaging.ImageFormat.Png);
                         image = engine.CreateBitmap(sDebug, false);
-                        using (FileStream png = File.Create("BuchfplTempResults\\" + name + ".0debug.png")) image.Save(png, System.Drawing.Imaging.ImageFormat.Png);
+                        using (image) using (FileStream png = File.Create("BuchfplTempResults\\" + name + ".0debug.png")) image.Save(png, System.Drawing.Imaging.ImageFormat.Png);
 
                         var metafile = engine.CreateMetafile(s2006, false, size, saegeArray);
-                        metafile.Save("BuchfplTempResults\\" + name + ".2006" + ".emf");
+                        using (metafile.Meta) metafile.Save("BuchfplTempResults\\" + name + ".2006" + ".emf");
                         metafile = engine.CreateMetafile(s1979, false);
-                        metafile.Save("BuchfplTempResults\\" + name + ".1979" + ".emf");
+                        using (metafile.Meta) metafile.Save("BuchfplTempResults\\" + name + ".1979" + ".emf");
                         engine.DoppelteSaegezaehne = true;
                         metafile = engine.CreateMetafile(s1965, false);
                         engine.DoppelteSaegezaehne = false;
-                        metafile.Save("BuchfplTempResults\\" + name + ".1965" + ".emf");
+                        using (metafile.Meta) metafile.Save("BuchfplTempResults\\" + name + ".1965" + ".emf");
 
                         metafile = engine.CreateMetafile(sAt, false);
-                        metafile.Save("BuchfplTempResults\\" + name + ".at.emf");
+                        using (metafile.Meta) metafile.Save("BuchfplTempResults\\" + name + ".at.emf");
                         metafile = engine.CreateMetafile(sDebug, false);
-                        metafile.Save("BuchfplTempResults\\" + name + ".0debug.emf");
+                        using (metafile.Meta) metafile.Save("BuchfplTempResults\\" + name + ".0debug.emf");
                     }
                 }
             }
@@ -2171,7 +2171,7 @@ namespace ZusiCLIProject.FileLibrary.Zusi3
                             z.FplAbf = new FplZeile.EntryAbf();
                             z.FplAbf.Abf = lastMergedEntry.Abf;
                         }
-                        z.FplRichtungswechsel = z_t.FzgVerbandAktion > 0;
+                        z.FplRichtungswechsel = lastMergedEntry.FzgVerbandAktion > 0;
                     }
                     i++;
                 }

@@ -305,7 +305,7 @@ namespace ZusiCLIProject.FileLibrary.Zusi3 {
 			// With single-bit text rendering the bitmap is converted to a 4-bit indexed copy,
 			// since the output has no antialiasing to keep.
 			if (TextRenderingHint == TextRenderingHint.SingleBitPerPixelGridFit || TextRenderingHint == TextRenderingHint.SingleBitPerPixel)
-				ret = ret.Clone(new Rectangle(new Point(0, 0), imageSize), is32 ? PixelFormat.Format4bppIndexed : PixelFormat.Format1bppIndexed);
+				using (Bitmap full = ret) ret = full.Clone(new Rectangle(new Point(0, 0), imageSize), is32 ? PixelFormat.Format4bppIndexed : PixelFormat.Format1bppIndexed);
 			return ret;
 		}
 		private void DrawGrid(List<string> lines, bool noStyle, int[] tableSize, Graphics gr, int tableTotalWidth) {
@@ -754,9 +754,9 @@ namespace ZusiCLIProject.FileLibrary.Zusi3 {
 			// !( followed by a closing marker has its brackets stripped and is padded with
 			// non-breaking spaces so the drawn frame has room.
 			for (int j = 1; j < s2.Length; j += 2) {
-				if ((s2[j] == "[" && j + 1 < s2.Length && s2[j + 2] == "]")
-					|| (s2[j] == "(" && j + 1 < s2.Length && s2[j + 2] == ")")
-					|| (s2[j] == "!(" && j + 1 < s2.Length && s2[j + 2] == ")")) {
+				if ((s2[j] == "[" && j + 2 < s2.Length && s2[j + 2] == "]")
+					|| (s2[j] == "(" && j + 2 < s2.Length && s2[j + 2] == ")")
+					|| (s2[j] == "!(" && j + 2 < s2.Length && s2[j + 2] == ")")) {
 					string str = s2[j + 1];
 					str = str.Replace("[←]", "[\u00a0 \u00a0]");
 					str = str.Replace("]-Ende", "");
@@ -777,9 +777,9 @@ namespace ZusiCLIProject.FileLibrary.Zusi3 {
 			string prePlainText = "";
 			for (int i = 1; i < s2.Length; i += 2) {
 				prePlainText += s2[i - 1];
-				if ((s2[i] == "[" && i + 1 < s2.Length && s2[i + 2] == "]")
-					|| (s2[i] == "(" && i + 1 < s2.Length && s2[i + 2] == ")")
-					|| (s2[i] == "!(" && i + 1 < s2.Length && s2[i + 2] == ")")) {
+				if ((s2[i] == "[" && i + 2 < s2.Length && s2[i + 2] == "]")
+					|| (s2[i] == "(" && i + 2 < s2.Length && s2[i + 2] == ")")
+					|| (s2[i] == "!(" && i + 2 < s2.Length && s2[i + 2] == ")")) {
 					string str = s2[i + 1];
 					bool round = s2[i] == "(" || s2[i] == "!(";
 					bool squareRound = s2[i] == "!(";
@@ -789,7 +789,7 @@ namespace ZusiCLIProject.FileLibrary.Zusi3 {
 					str = str.Replace("]-Ende", "");
 					str = str.Replace("[", "");
 					str = str.Replace("]", "");
-					str = str.Replace(")-Ende", " ");
+					str = str.Replace(")-Ende", "");
 					str = str.Replace("(", "");
 					str = str.Replace(")", " ");
 					str = "\u00a0" + str + "\u00a0";
@@ -1114,7 +1114,7 @@ namespace ZusiCLIProject.FileLibrary.Zusi3 {
 						accumulateLines1[istyli].Clear();
 						accumulateLines2[istyli].Clear();
 					}
-					accumulateLines1[istyli].Add(parti.Count < istyli ? "" : parti[istyli]);
+					accumulateLines1[istyli].Add(parti.Count - 1 <= istyli ? "" : parti[istyli]);
 					accumulateLines2[istyli].Add(prestyleText + (string.IsNullOrEmpty(prestyleText) || string.IsNullOrEmpty(styli) ? "" : ",") + styli);
 				}
 

@@ -1078,6 +1078,7 @@ namespace ZusiCLIProject.FileLibrary.Zusi3
 						var tmpcurrentLimitG3 = currentLimitG3;
 						var tmpbufferdColumnTwoIsRc = bufferdColumnTwoIsRc;
 						var tmpbufferdColumnTwoIsRcA = bufferdColumnTwoIsRcA;
+						var tmpbufferdColumnTwoIsInvers = bufferdColumnTwoIsInvers;
 						// Swaps every input of berechnetColumnTwoTemp to its GNT counterpart, runs
 						// it once, copies the results into the GNT buffers and then restores every
 						// field. Any new input that berechnetColumnTwoTemp reads must be swapped
@@ -1107,6 +1108,7 @@ namespace ZusiCLIProject.FileLibrary.Zusi3
 						bufferdColumnTwoIsRcAGNT = bufferdColumnTwoIsRcA;
 						bufferdColumnTwoIsRc = tmpbufferdColumnTwoIsRc;
 						bufferdColumnTwoIsRcA = tmpbufferdColumnTwoIsRcA;
+						bufferdColumnTwoIsInvers = tmpbufferdColumnTwoIsInvers;
 						speedLimitsG = tmpSpeedLimitsG;
 						speedLimits = tmpSpeedLimits;
 						FplvMax = tmpFplvMax;

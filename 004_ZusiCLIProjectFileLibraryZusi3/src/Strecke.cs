@@ -1464,15 +1464,21 @@ namespace ZusiCLIProject.FileLibrary.Zusi3
                 set { kilometrierung = value; }
             }
 
-            /// <summary>
-            /// A boolean bound to an XML attribute accepts only true, false, 1 or 0. A value such
-            /// as -1 cannot be read into this property.
-            /// </summary>
-            [XmlAttribute("pos")]
+            [XmlIgnore]
             public bool KilometrierungPositiv
             {
                 get { return kilometrierungPositiv; }
                 set { kilometrierungPositiv = value; }
+            }
+
+            /// <summary>
+            /// The file writes the kilometre direction as a number: 1 counts up, -1 counts down.
+            /// </summary>
+            [XmlAttribute("pos")]
+            public int KilometrierungPositivWert
+            {
+                get { return kilometrierungPositiv ? 1 : -1; }
+                set { kilometrierungPositiv = value > 0; }
             }
 
             [XmlAttribute("Reg")]

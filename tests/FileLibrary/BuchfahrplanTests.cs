@@ -81,6 +81,15 @@ namespace ZusiCLIProject.Tests.FileLibrary
         }
 
         [Fact]
+        public void CreateBitmap_DrawsASpanMarkerWithoutItsClosingMarkerAsPlainText()
+        {
+            var engine = new BuchfahrplanLayoutEngine();
+            Assert.Equal("ab", BuchfahrplanLayoutEngine.StreamlineContent("a@[@b"));
+            using (var image = engine.CreateBitmap("Bstadt\ta@(@b\t", false))
+                Assert.True(image.Width > 0);
+        }
+
+        [Fact]
         public void HeaderFormat_PicksTheLayoutByYearAndCountry()
         {
             Buchfahrplan bf = Read(Timetable("RE", "3913", "Aheim - Cdorf", DreiHalte));

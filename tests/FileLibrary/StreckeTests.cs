@@ -28,7 +28,7 @@ namespace ZusiCLIProject.Tests.FileLibrary
 <InfoGegenRichtung Reg=""5000""/>
 <NachNorm Nr=""11""/>
 </StrElement>
-<StrElement Nr=""11""><g X=""100"" Y=""0"" Z=""0""/><b X=""100"" Y=""50"" Z=""0""/><InfoGegenRichtung Reg=""4999""/></StrElement>
+<StrElement Nr=""11""><g X=""100"" Y=""0"" Z=""0""/><b X=""100"" Y=""50"" Z=""0""/><InfoGegenRichtung km=""1.6"" pos=""-1"" Reg=""4999""/></StrElement>
 <StrElement Nr=""12""><InfoNormRichtung Reg=""7000""/><InfoGegenRichtung Reg=""0""/></StrElement>
 <Fahrstrasse FahrstrName=""A - B"" RglGgl=""1"" Laenge=""150"">
 <FahrstrStart Ref=""1""/>
@@ -54,6 +54,8 @@ namespace ZusiCLIProject.Tests.FileLibrary
                 Assert.Equal(3, str.Streckenelemente.Length);
                 Assert.Equal(50f, str.Get_ElementById(11).BlueLocation.Y);
                 Assert.Equal("A", str.Get_ElementById(10).GreenDirectionInfo.Signale[0].Signalname);
+                Assert.True(str.Get_ElementById(10).GreenDirectionInfo.KilometrierungPositiv);
+                Assert.False(str.Get_ElementById(11).BlueDirectionInfo.KilometrierungPositiv);
 
                 Strecke.Referenz r1 = str.Get_ReferenzById(1), r2 = str.Get_ReferenzById(2);
                 r1.Load(str);

@@ -141,8 +141,8 @@ public partial class StreckenStateManager
 	{
 		scheduler ??= new List<KeyValuePair<DateTime, Action>>();
 		if (actions != null) scheduler.AddRange(actions);
-		// Sort by timestamp
-		scheduler.Sort((i1, i2) => i1.Key.CompareTo(i2.Key));
+		// Sort by timestamp; OrderBy is stable, so equal timestamps keep their order
+		scheduler = scheduler.OrderBy(i => i.Key).ToList();
 		// Set timer, if possible
 		if (scheduler.Count > 0) SetScheduleTimer(scheduler[0].Key);
 		else SkipScheduleTimer();

@@ -202,12 +202,13 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiFdl
         }
 
         /// <summary>
-        /// string.GetHashCode is randomized per process in .NET 6, so the same seed can give other
-        /// values in another run.
+        /// The train number is hashed char by char rather than with string.GetHashCode, which is
+        /// randomized per process in .NET 6, so the same seed gives the same values in every run.
         /// </summary>
         public void InitRandom(int fplSeed)
         {
-            int nr = Zug.Nummer.GetHashCode();
+            int nr = 0;
+            foreach (char c in Zug.Nummer) nr = unchecked(nr * 31 + c);
             ZugRandomWert = nr ^ fplSeed;
             ZugRandomByEintrag = new Dictionary<Zug.FahrplanEintrag, int>();
             var random = new Random(ZugRandomWert);

@@ -269,10 +269,10 @@ public class ZugMultipleFstrForecast
 				// types, and the random key orders only the rest.
 				sortAid.Sort((i1, i2) =>
 				{
-					if (i1.Value.FahrstrTyp != i2.Value.FahrstrTyp && Fdl.AnzeigefstrSecondary && i1.Value.FahrstrTyp is "TypLZB" or "TypAnzeige")
+					if (i2.Value.FahrstrTyp is not ("TypLZB" or "TypAnzeige") && Fdl.AnzeigefstrSecondary && i1.Value.FahrstrTyp is "TypLZB" or "TypAnzeige")
 						return 1;
 					
-					if (i1.Value.FahrstrTyp != i2.Value.FahrstrTyp && Fdl.AnzeigefstrSecondary && i2.Value.FahrstrTyp is "TypLZB" or "TypAnzeige")
+					if (i1.Value.FahrstrTyp is not ("TypLZB" or "TypAnzeige") && Fdl.AnzeigefstrSecondary && i2.Value.FahrstrTyp is "TypLZB" or "TypAnzeige")
 						return -1;
 					
 					return i1.Key.CompareTo(i2.Key);

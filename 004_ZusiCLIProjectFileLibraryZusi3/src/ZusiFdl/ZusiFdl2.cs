@@ -306,7 +306,7 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiFdl
                                 Console.WriteLine("----- Candidate 4 OK! -----");
                                 Console.WriteLine("Stage 4 name={0}", fahrstrassenSam[0][0].Fstr.FahrstrName);
                                 Console.WriteLine("Candidate 4 name={0}", c23.FahrstrName);
-                                throw new Exception();
+                                break;
                             }
                         }
                         if (candidate1 != null)
@@ -415,6 +415,8 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiFdl
                     {
                         item.LaufwegeBeforeSection = fStart;
                         item.LaufwegeOfSectionBefore = fstrLänge;
+                        if (item.Fstr == null)
+                            throw new ArgumentException(string.Format("Null-Fahrstraße erreicht. Laufweg: {0}", item.LaufwegeBeforeSection));
                         fstrLänge += item.Fstr.Laenge;
                     }
                     // The main path keeps a stretch of 1; its total length becomes the reference
@@ -470,7 +472,7 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiFdl
                                 List<Buchfahrplan.FplZeile> newBuchfahrplan = new List<Buchfahrplan.FplZeile>();
                                 foreach (Buchfahrplan.FplZeile zeile in buchfahrplan)
                                 {
-                                    if (item.LaufwegeBeforeSection + zeile.FplLaufweg + 50 > origFstrLänge)
+                                    if (item.LaufwegeOfSectionBefore + zeile.FplLaufweg < origFstrLänge + 50)
                                         newBuchfahrplan.Add(zeile);
 
                                     zeile.FplLaufweg = item.LaufwegeBeforeSection + item.LaufwegeOfSectionBefore + zeile.FplLaufweg * item.LaufwegeStretching;
@@ -482,9 +484,10 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiFdl
                     else
                     {
                         // Parallel paths in middle sections are scaled to span the main path. For
-                        // example, lengths 900 against 1000 give a stretch of 0.9. An empty main
-                        // path (length 0) would make this a division by zero.
-                        float stretch = fstrLänge / origFstrLänge;
+                        // example, a parallel path of 900 against a main path of 1000 gives a
+                        // stretch of 1000/900. An empty parallel path (length 0) would make this a
+                        // division by zero.
+                        float stretch = origFstrLänge / fstrLänge;
                         foreach (CreateBuchfplFstrSectionInfo item in fstrSam)
                         {
                             item.LaufwegeStretching = stretch;
@@ -624,7 +627,7 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiFdl
                         {
                             throw new ArgumentException(string.Format("Null-Fahrstraße erreicht. Laufweg: {0}", item.LaufwegeBeforeSection));
                         }
-                        if (item.Buchfahrplaene.Length != 1)
+                        if (item.Buchfahrplaene.Length > 1)
                         {
                             throw new ArgumentException(string.Format("Mehrere Pfade im Laufweg möglich. Fahrstraße: {0}", item.Fstr.FahrstrName));
                         }
