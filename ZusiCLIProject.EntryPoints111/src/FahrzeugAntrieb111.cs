@@ -19,7 +19,7 @@ namespace ZusiCLIProject.EntryPoints
         private double tschaltblocktime = 0;
         private double t = 0;
         private double tblink = 0;
-        private bool wsp = false;
+        private bool fahrstufeWirdGelesen = false;
         private static IntPtr PointerToStackPointer;
         public byte Antriebstyp => 7;
 
@@ -99,8 +99,8 @@ namespace ZusiCLIProject.EntryPoints
             BitConverter.GetBytes(0).CopyTo(fstProt_, 56);
             fstProt_[32] = Typ;
             fstProt_[56] = Schub;
-            BitConverter.GetBytes((float)Fstufe).CopyTo(fstProt_, 36);
-            BitConverter.GetBytes((float)Rheost).CopyTo(fstProt_, 60);
+            BitConverter.GetBytes(Fstufe).CopyTo(fstProt_, 36);
+            BitConverter.GetBytes(Rheost).CopyTo(fstProt_, 60);
             // The indicator is on for the upper half of each tblink cycle.
             if (tblink > .5)
                 BitConverter.GetBytes(1f).CopyTo(fstProt_, 392);
@@ -108,12 +108,12 @@ namespace ZusiCLIProject.EntryPoints
                 BitConverter.GetBytes(0f).CopyTo(fstProt_, 392);
 
             // Summed line current of all Sibbling vehicles, written back into the record.
-            float ignition = 0;
+            float oberstrom = 0;
             foreach (var fzg in Sibbling)
             {
-                ignition += fzg.Key.fOberstrom(fzg.Value);
+                oberstrom += fzg.Key.fOberstrom(fzg.Value);
             }
-            BitConverter.GetBytes(ignition).CopyTo(fstProt_, 396);
+            BitConverter.GetBytes(oberstrom).CopyTo(fstProt_, 396);
 
 
             Marshal.Copy(fstProt_, 0, fstProtokoll, fstProt_.Length);
@@ -149,16 +149,16 @@ namespace ZusiCLIProject.EntryPoints
         public float Motormoment => 0;
         public float Motorlast => 0;
         /// <summary>
-        /// wsp guards against re-entry: if a vehicle's fFahrstufe calls back into this getter, the
-        /// inner call returns 0 instead of recursing without end.
+        /// fahrstufeWirdGelesen guards against re-entry: if a vehicle's fFahrstufe calls back into
+        /// this getter, the inner call returns 0 instead of recursing without end.
         /// </summary>
         public float Fahrstufe
         {
             get
             {
-                if (wsp)
+                if (fahrstufeWirdGelesen)
                     return 0;
-                wsp = true;
+                fahrstufeWirdGelesen = true;
                 float sFahrstufe = 0;
                 if (Sibbling is not null)
                 {
@@ -167,7 +167,7 @@ namespace ZusiCLIProject.EntryPoints
                         sFahrstufe += fzg.Key.fFahrstufe(fzg.Value);
                     }
                 }
-                wsp = false;
+                fahrstufeWirdGelesen = false;
 
 
                 return sFahrstufe;
@@ -301,50 +301,47 @@ namespace ZusiCLIProject.EntryPoints
                 // between, e.g. 225 V gives (225-300)/150*-300+3200 = 3350.
                 var imaxlerp = Math.Abs(input.UmotIst) < 150 ? 3500 : Math.Abs(input.UmotIst) < 300 ? (Math.Abs(input.UmotIst) - 300) / 150 * -300 + 3200 : Math.Abs(input.UmotIst) < 450 ? (Math.Abs(input.UmotIst) - 450) / 150 * -300 + 2900 : 2900;
 
-                bool Anhoeher = false;
-                bool Ahoeher = false;
+                bool AbErzwungen = false;
+                bool AufGesperrt = false;
                 // && binds tighter than ||, so exceeding FsollAFB trips both flags even when
                 // Faktiv is false.
                 if (input.ImotIst > imaxlerp
                     ||
                     input.Faktiv && input.Fist > input.FsollZ || input.Fist > input.FsollAFB)
                 {
-                    Anhoeher = true;
-                    Ahoeher = true;
+                    AbErzwungen = true;
+                    AufGesperrt = true;
                 }
                 // Each quantity has two thresholds: the lower one blocks stepping up, the higher
                 // one forces stepping down.
                 if (input.IoberIst > 420)
-                    Anhoeher = true;
+                    AbErzwungen = true;
                 if (input.IoberIst > 380)
-                    Ahoeher = true;
+                    AufGesperrt = true;
                 if (input.UmotIst > 510)
-                    Anhoeher = true;
+                    AbErzwungen = true;
                 if (input.UmotIst > 465)
-                    Ahoeher = true;
+                    AufGesperrt = true;
                 if (input.ImotIst > 3500)
-                    Anhoeher = true;
+                    AbErzwungen = true;
                 if (input.ImotIst > 3430)
-                    Ahoeher = true;
+                    AufGesperrt = true;
 
                 // Wheel slip only blocks stepping up; it does not force a step down.
                 if (input.MotorstromdiffSchleudern)
-                    Ahoeher = true;
+                    AufGesperrt = true;
 
                 // The fault switch suppresses slip braking from current difference but not from
                 // the tip switch.
                 ret.Schleuderschutzbremse = input.MotorstromdiffSchleudern && !input.Stoerschalter || input.Schleuderschutzkipptaster;
 
 
-                bool AufWgWgElse = input.FahrschalterAuf || input.Faktiv;
-
                 // The fault switch lets stepping up override the limit flags.
-                ret.AufSchuetz = (AufWgWgElse && (!Ahoeher || input.Stoerschalter));
-                bool AbWgFalsch = input.FahrschalterAb;
+                ret.AufSchuetz = ((input.FahrschalterAuf || input.Faktiv) && (!AufGesperrt || input.Stoerschalter));
 
                 // Manual step-down always goes through; forced step-down is suppressed by the
                 // fault switch.
-                ret.AbSchuetz = AbWgFalsch || ((Anhoeher && !input.Stoerschalter));
+                ret.AbSchuetz = input.FahrschalterAb || ((AbErzwungen && !input.Stoerschalter));
 
 
                 ret.LMAnfahrueberwachung = !input.KsAnfahrUeberwachung || input.Stoerschalter;
