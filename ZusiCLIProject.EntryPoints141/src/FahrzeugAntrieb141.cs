@@ -9,7 +9,7 @@ using System.Runtime.Versioning;
 namespace ZusiCLIProject.EntryPoints
 {
     [SupportedOSPlatform("windows")]
-    public class FahrzeugAntrieb141 : ZusiCLIProject.FileLibrary.Zusi3.NativeMethods.IFahrzeugAntrieb
+    public class FahrzeugAntrieb141 : NativeMethods.IFahrzeugAntrieb
     {
         public class AntriebVtable
         {
@@ -31,11 +31,11 @@ namespace ZusiCLIProject.EntryPoints
                 {
                     throw new NotImplementedException();
                 }
-                byte[] dt = new byte[IntPtr.Size];
-                Marshal.Copy(thisptr, dt, 0, dt.Length);
+                byte[] thisptrBytes = new byte[IntPtr.Size];
+                Marshal.Copy(thisptr, thisptrBytes, 0, thisptrBytes.Length);
                 // The first pointer-sized bytes of the native object hold the address of its
                 // function table; that address is used as the cache key.
-                var tablePtr = new IntPtr(IntPtr.Size == 8 ? BitConverter.ToInt64(dt, 0) : BitConverter.ToInt32(dt, 0));
+                var tablePtr = new IntPtr(IntPtr.Size == 8 ? BitConverter.ToInt64(thisptrBytes, 0) : BitConverter.ToInt32(thisptrBytes, 0));
                 // Objects sharing one table share one set of delegates, so they are built only
                 // once per table.
                 if (ExistingTables.TryGetValue(tablePtr, out var possiblyExisting))
@@ -45,12 +45,12 @@ namespace ZusiCLIProject.EntryPoints
                 var atb = new AntriebVtable();
                 // This is 544 bytes on 64-bit and 272 on 32-bit. The highest slot read is 536 plus
                 // 8 bytes, which equals 544.
-                byte[] fktAddressesA = new byte[544 / (IntPtr.Size == 8 ? 1 : 2)];
-                Marshal.Copy(tablePtr, fktAddressesA, 0, fktAddressesA.Length);
+                byte[] fktAddresses = new byte[544 / (IntPtr.Size == 8 ? 1 : 2)];
+                Marshal.Copy(tablePtr, fktAddresses, 0, fktAddresses.Length);
                 // Offsets are given in 64-bit byte positions. For 4-byte pointers they are halved,
                 // so 448 becomes 224.
                 Func<int, IntPtr> getPointer = (offset) =>
-                    IntPtr.Size == 8 ? new IntPtr(BitConverter.ToInt64(fktAddressesA, offset)) : new IntPtr(BitConverter.ToInt32(fktAddressesA, offset / 2));
+                    IntPtr.Size == 8 ? new IntPtr(BitConverter.ToInt64(fktAddresses, offset)) : new IntPtr(BitConverter.ToInt32(fktAddresses, offset / 2));
                 if (IntPtr.Size == 4)
                 {
                     // On 32-bit this throws after the table has been copied, so no delegates are
@@ -112,10 +112,10 @@ namespace ZusiCLIProject.EntryPoints
                 // Offset is 320 + (n - 1) * 4 for vehicle-internal slot n, counted from 1. Slot 19
                 // gives 320 + 72, written here as 76 - 4. While the notch is unchanged, the
                 // trigger is reset to 0 on every call.
-                Marshal.Copy(BitConverter.GetBytes((float)0), 0, new IntPtr(fstProtokoll.ToInt64() + 320 + 76 - 4), 4);
+                Marshal.Copy(BitConverter.GetBytes(0f), 0, new IntPtr(fstProtokoll.ToInt64() + 320 + 76 - 4), 4);
                 // Slot 20 gives 320 + 76. The last volume is rewritten on every call so the slot
                 // keeps its value between changes.
-                Marshal.Copy(BitConverter.GetBytes((float)oldSoundVol), 0, new IntPtr(fstProtokoll.ToInt64() + 320 + 80 - 4), 4);
+                Marshal.Copy(BitConverter.GetBytes(oldSoundVol), 0, new IntPtr(fstProtokoll.ToInt64() + 320 + 80 - 4), 4);
                 return;
             }
             float oberstrom = 0;
@@ -132,8 +132,8 @@ namespace ZusiCLIProject.EntryPoints
                 soundvol = 0.3f;
             }
             // The volume is written before the trigger flag is set to 1.
-            Marshal.Copy(BitConverter.GetBytes((float)soundvol), 0, new IntPtr(fstProtokoll.ToInt64() + 320 + 80 - 4), 4);
-            Marshal.Copy(BitConverter.GetBytes((float)1), 0, new IntPtr(fstProtokoll.ToInt64() + 320 + 76 - 4), 4);
+            Marshal.Copy(BitConverter.GetBytes(soundvol), 0, new IntPtr(fstProtokoll.ToInt64() + 320 + 80 - 4), 4);
+            Marshal.Copy(BitConverter.GetBytes(1f), 0, new IntPtr(fstProtokoll.ToInt64() + 320 + 76 - 4), 4);
             // The rounded value is stored so the next comparison works on whole notches.
             oldFahrstuffe = (float)Math.Round(fahrstufe);
             oldSoundVol = soundvol;
