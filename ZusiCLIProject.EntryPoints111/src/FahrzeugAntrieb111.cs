@@ -197,16 +197,16 @@ namespace ZusiCLIProject.EntryPoints
         /// The static Ex methods take part in variant selection: variant 0 is the main drive, any
         /// other index gets the companion.
         /// </summary>
-        public static void InfoEx(IntPtr callerOrNull, Assembly assenbly, int id)
+        public static void InfoEx(IntPtr callerOrNull, Assembly assembly, int id)
         {
         }
 
-        public static int AnzahlVariantenEx(IntPtr callerOrNull, Assembly assenbly, int id)
+        public static int AnzahlVariantenEx(IntPtr callerOrNull, Assembly assembly, int id)
         {
             return 2;
         }
 
-        public static string VariantenNameEx(IntPtr callerOrNull, Assembly assenbly, int id, int index)
+        public static string VariantenNameEx(IntPtr callerOrNull, Assembly assembly, int id, int index)
         {
             if (index == 0)
                 return "Test1";
@@ -214,7 +214,7 @@ namespace ZusiCLIProject.EntryPoints
                 return "Test2";
         }
 
-        public static IFahrzeugAntrieb VarianteAktivierenEx(IntPtr callerOrNull, Assembly assenbly, int id, int index)
+        public static IFahrzeugAntrieb VarianteAktivierenEx(IntPtr callerOrNull, Assembly assembly, int id, int index)
         {
             if (index == 0)
             {
@@ -235,7 +235,7 @@ namespace ZusiCLIProject.EntryPoints
 
 
 
-        public static void SetPointerToStackPointerEx(IntPtr callerOrNull, Assembly assenbly, int id, IntPtr sp)
+        public static void SetPointerToStackPointerEx(IntPtr callerOrNull, Assembly assembly, int id, IntPtr sp)
         {
             PointerToStackPointer = sp;
         }
@@ -363,7 +363,7 @@ namespace ZusiCLIProject.EntryPoints
             public GetFloat fFahrstufe { get; set; }
             public GetFloat fMotormoment { get; set; }
             public GetFloat fMotorlast { get; set; }
-            public GetFloat fZySolldruck { get; set; }
+            public GetFloat fZylSolldruck { get; set; }
             public GetFloat fMotordrehzahl { get; set; }
             public GetFloat fMotorstrom { get; set; }
             public GetFloat fMotorspannung { get; set; }
@@ -401,7 +401,7 @@ namespace ZusiCLIProject.EntryPoints
                     ret_.fFahrstufe = Marshal.GetDelegateForFunctionPointer<GetFloat>(new IntPtr(BitConverter.ToInt64(vtable_, 528)));
                     ret_.fMotormoment = Marshal.GetDelegateForFunctionPointer<GetFloat>(new IntPtr(BitConverter.ToInt64(vtable_, 512)));
                     ret_.fMotorlast = Marshal.GetDelegateForFunctionPointer<GetFloat>(new IntPtr(BitConverter.ToInt64(vtable_, 456)));
-                    ret_.fZySolldruck = Marshal.GetDelegateForFunctionPointer<GetFloat>(new IntPtr(BitConverter.ToInt64(vtable_, 536)));
+                    ret_.fZylSolldruck = Marshal.GetDelegateForFunctionPointer<GetFloat>(new IntPtr(BitConverter.ToInt64(vtable_, 536)));
                     ret_.fMotordrehzahl = Marshal.GetDelegateForFunctionPointer<GetFloat>(new IntPtr(BitConverter.ToInt64(vtable_, 504)));
                     ret_.fMotorstrom = Marshal.GetDelegateForFunctionPointer<GetFloat>(new IntPtr(BitConverter.ToInt64(vtable_, 472)));
                     ret_.fMotorspannung = Marshal.GetDelegateForFunctionPointer<GetFloat>(new IntPtr(BitConverter.ToInt64(vtable_, 480)));

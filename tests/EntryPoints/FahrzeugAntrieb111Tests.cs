@@ -141,7 +141,7 @@ namespace ZusiCLIProject.Tests.EntryPoints
             var vt = FahrzeugAntrieb111.AntriebVtable.GetByThisptr(a);
             Assert.Same(vt, FahrzeugAntrieb111.AntriebVtable.GetByThisptr(b));
             Assert.NotSame(vt, FahrzeugAntrieb111.AntriebVtable.GetByThisptr(c));
-            Assert.Equal(new[] { 7f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f }, new[] { vt.fMotorstrom(a), vt.fAntriebskraft(a), vt.fMotorlast(a), vt.fOberstrom(a), vt.fMotorspannung(a), vt.fMotordrehzahl(a), vt.fMotormoment(a), vt.fFahrstufe(a), vt.fZySolldruck(a) });
+            Assert.Equal(new[] { 7f, 1f, 1f, 1f, 1f, 1f, 1f, 1f, 1f }, new[] { vt.fMotorstrom(a), vt.fAntriebskraft(a), vt.fMotorlast(a), vt.fOberstrom(a), vt.fMotorspannung(a), vt.fMotordrehzahl(a), vt.fMotormoment(a), vt.fFahrstufe(a), vt.fZylSolldruck(a) });
         }
 
         [Fact]
