@@ -19,7 +19,7 @@ namespace ZusiCLIProject.EntryPoints
             public GetFloat fFahrstufe { get; set; }
             public GetFloat fMotormoment { get; set; }
             public GetFloat fMotorlast { get; set; }
-            public GetFloat fZySolldruck { get; set; }
+            public GetFloat fZylSolldruck { get; set; }
             public GetFloat fMotordrehzahl { get; set; }
             public GetFloat fMotorstrom { get; set; }
             public GetFloat fMotorspannung { get; set; }
@@ -61,7 +61,7 @@ namespace ZusiCLIProject.EntryPoints
                 atb.fFahrstufe = (GetFloat)Marshal.GetDelegateForFunctionPointer(getPointer(528), typeof(GetFloat));
                 atb.fMotormoment = (GetFloat)Marshal.GetDelegateForFunctionPointer(getPointer(512), typeof(GetFloat));
                 atb.fMotorlast = (GetFloat)Marshal.GetDelegateForFunctionPointer(getPointer(456), typeof(GetFloat));
-                atb.fZySolldruck = (GetFloat)Marshal.GetDelegateForFunctionPointer(getPointer(536), typeof(GetFloat));
+                atb.fZylSolldruck = (GetFloat)Marshal.GetDelegateForFunctionPointer(getPointer(536), typeof(GetFloat));
                 atb.fMotordrehzahl = (GetFloat)Marshal.GetDelegateForFunctionPointer(getPointer(504), typeof(GetFloat));
                 atb.fMotorstrom = (GetFloat)Marshal.GetDelegateForFunctionPointer(getPointer(472), typeof(GetFloat));
                 atb.fMotorspannung = (GetFloat)Marshal.GetDelegateForFunctionPointer(getPointer(480), typeof(GetFloat));
@@ -107,7 +107,7 @@ namespace ZusiCLIProject.EntryPoints
             }
             // The sum is rounded before comparing, so 2.4 and 1.6 both count as notch 2. With
             // whole numbers, a difference below 0.1 means no change.
-            if (Math.Abs(oldFahrstuffe - Math.Round(fahrstufe)) < 0.1)
+            if (Math.Abs(oldFahrstufe - Math.Round(fahrstufe)) < 0.1)
             {
                 // Offset is 320 + (n - 1) * 4 for vehicle-internal slot n, counted from 1. Slot 19
                 // gives 320 + 72, written here as 76 - 4. While the notch is unchanged, the
@@ -135,10 +135,10 @@ namespace ZusiCLIProject.EntryPoints
             Marshal.Copy(BitConverter.GetBytes(soundvol), 0, new IntPtr(fstProtokoll.ToInt64() + 320 + 80 - 4), 4);
             Marshal.Copy(BitConverter.GetBytes(1f), 0, new IntPtr(fstProtokoll.ToInt64() + 320 + 76 - 4), 4);
             // The rounded value is stored so the next comparison works on whole notches.
-            oldFahrstuffe = (float)Math.Round(fahrstufe);
+            oldFahrstufe = (float)Math.Round(fahrstufe);
             oldSoundVol = soundvol;
         }
-        private float oldFahrstuffe = 0;
+        private float oldFahrstufe = 0;
         private float oldSoundVol = 0;
         private double t = 0;
         public void Berechnung(double deltaT, NativeMethods.AntriebsRenderModus antriebsRenderModus, IntPtr mehrfachtraktionsdaten)
@@ -195,29 +195,29 @@ namespace ZusiCLIProject.EntryPoints
         /// </summary>
         public KeyValuePair<AntriebVtable, nint>[] Sibbling { get; set; }
 
-        public static void InfoEx(IntPtr callerOrNull, Assembly assenbly, int id)
+        public static void InfoEx(IntPtr callerOrNull, Assembly assembly, int id)
         {
             MessageBox.Show("Erzeugt bei Änderung der Fahrstufe auf Fahrzeugintern 19 eine 1 und auf Fahrzeugintern 20 einen zufälligen Wert zwischen 0.2 und 1. Hierzu werden die anderen Antriebe ausgelesen.", "141-DLL");
         }
 
-        public static int AnzahlVariantenEx(IntPtr callerOrNull, Assembly assenbly, int id)
+        public static int AnzahlVariantenEx(IntPtr callerOrNull, Assembly assembly, int id)
         {
             return 1;
         }
 
-        public static string VariantenNameEx(IntPtr callerOrNull, Assembly assenbly, int id, int index)
+        public static string VariantenNameEx(IntPtr callerOrNull, Assembly assembly, int id, int index)
         {
             return "Sound-Extension der 141";
         }
 
-        public static NativeMethods.IFahrzeugAntrieb VarianteAktivierenEx(IntPtr callerOrNull, Assembly assenbly, int id, int index)
+        public static NativeMethods.IFahrzeugAntrieb VarianteAktivierenEx(IntPtr callerOrNull, Assembly assembly, int id, int index)
         {
             return new FahrzeugAntrieb141();
         }
 
         private static IntPtr PointerToStackPointer = IntPtr.Zero;
 
-        public static void SetPointerToStackPointerEx(IntPtr callerOrNull, Assembly assenbly, int id, IntPtr sp)
+        public static void SetPointerToStackPointerEx(IntPtr callerOrNull, Assembly assembly, int id, IntPtr sp)
         {
             PointerToStackPointer = sp;
         }

@@ -71,7 +71,7 @@ namespace ZusiCLIProject.Tests.EntryPoints
             var pair = FahrzeugAntrieb141.AntriebVtable.GetFzgeByThisptrs(new[] { a, b });
             Assert.Same(pair[0].Key, pair[1].Key);
             Assert.Equal(b, pair[1].Value);
-            Assert.Equal(4f, pair[1].Key.fZySolldruck(b));
+            Assert.Equal(4f, pair[1].Key.fZylSolldruck(b));
         }
     }
 }
