@@ -102,7 +102,7 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
             RefreshResult();
         }
 
-        private bool isrRefresh = false;
+        private bool isRefreshing = false;
 
         public int CurrentTextInputId
         {
@@ -117,12 +117,12 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
             {
                 // The flag stays set across both writes, so the TextChanged and CheckedChanged
                 // handlers raised by them return early.
-                isrRefresh = true;
+                isRefreshing = true;
 
                 txtResult.Text = value.ToString("X");
                 CurrentRadioButtonId = value;
 
-                isrRefresh = false;
+                isRefreshing = false;
             }
         }
 
@@ -152,15 +152,15 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
                 byte z1 = (byte)((value % 256));
                 byte z2 = (byte)((value / 256) % 256);
                 byte z3 = (byte)((value / 65536) % 256);
-                byte zh4 = (byte)((value / 16777216) % 256);
-                // Leitbetrieb stores byte5 in the same second byte as byte2, so zh5 is read from
+                byte z4 = (byte)((value / 16777216) % 256);
+                // Leitbetrieb stores byte5 in the same second byte as byte2, so z5 is read from
                 // the same bits as z2.
-                byte zh5 = (byte)((value / 256) % 256);
+                byte z5 = (byte)((value / 256) % 256);
                 
-                isrRefresh = true;
-                SetCmbByNbr("radioButton1a", (byte)((((z1 - 1) % 3) + 1)));
-                SetCmbByNbr("radioButton1b", (byte)((((z1 - 1) / 3) % 2) + 1));
-                SetCmbByNbr("radioButton1c", (byte)((((z1 - 1) / 3 / 2) % 3) + 1));
+                isRefreshing = true;
+                SetRadioButtonByNbr("radioButton1a", (byte)((((z1 - 1) % 3) + 1)));
+                SetRadioButtonByNbr("radioButton1b", (byte)((((z1 - 1) / 3) % 2) + 1));
+                SetRadioButtonByNbr("radioButton1c", (byte)((((z1 - 1) / 3 / 2) % 3) + 1));
                 int tmpZ2 = 0;
                 // tmpZ2 holds one hex digit per group: the 256s digit is the 2b button, the 16s
                 // digit is 2a, and the 1s digit is 2c. For example, 802 = 0x322 selects 2b3, 2a2
@@ -180,22 +180,22 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
                 if (z2 == 3) tmpZ2 = 289;
                 if (z2 == 2) tmpZ2 = 529;
                 if (z2 == 1) tmpZ2 = 273;
-                SetCmbByNbr("radioButton2a", (byte)(((tmpZ2 / 16) % 16)));
-                SetCmbByNbr("radioButton2b", (byte)(((tmpZ2 / 256) % 16)));
-                SetCmbByNbr("radioButton2c", (byte)((tmpZ2 % 16)));
-                SetCmbByNbr("radioButton3a", (byte)(((z3 % 2) + 1)));
-                SetCmbByNbr("radioButton4a", (byte)((((zh4 % 3)) + 1)));
-                SetCmbByNbr("radioButton4b", (byte)((((zh4 / 3) % 2) + 1)));
+                SetRadioButtonByNbr("radioButton2a", (byte)(((tmpZ2 / 16) % 16)));
+                SetRadioButtonByNbr("radioButton2b", (byte)(((tmpZ2 / 256) % 16)));
+                SetRadioButtonByNbr("radioButton2c", (byte)((tmpZ2 % 16)));
+                SetRadioButtonByNbr("radioButton3a", (byte)(((z3 % 2) + 1)));
+                SetRadioButtonByNbr("radioButton4a", (byte)((((z4 % 3)) + 1)));
+                SetRadioButtonByNbr("radioButton4b", (byte)((((z4 / 3) % 2) + 1)));
                 // Adding 16 before the modulo keeps the operand non-negative. This maps 15 to 5a1
                 // and 16 to 5a2.
-                SetCmbByNbr("radioButton5a", (byte)(((zh5 - 15 + 16) % 2) + 1));
-                SetCmbByNbr("radioButton5b", ((byte)(1)));
+                SetRadioButtonByNbr("radioButton5a", (byte)(((z5 - 15 + 16) % 2) + 1));
+                SetRadioButtonByNbr("radioButton5b", 1);
 
-                isrRefresh = false;
+                isRefreshing = false;
             }
         }
 
-        private void SetCmbByNbr(string prefix, byte val)
+        private void SetRadioButtonByNbr(string prefix, byte val)
         {
             // This finds radio buttons by field name: the prefix followed by a number. It checks
             // the one whose number equals val and unchecks the rest of that prefix. Renaming a
@@ -205,43 +205,43 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
                 int pid;
                 if (item.Name.StartsWith(prefix) && int.TryParse(item.Name.Remove(0, prefix.Length), out pid))
                 {
-                    ((RadioButton)item.GetValue(this)).Checked = (pid == (int)val);
+                    ((RadioButton)item.GetValue(this)).Checked = (pid == val);
                 }
             }
         }
 
         private void RefreshResult()
         {
-            // isrRefresh stops the text box and the radio buttons from re-triggering each other
+            // isRefreshing stops the text box and the radio buttons from re-triggering each other
             // while one side writes to the other.
-            if (isrRefresh) return;
+            if (isRefreshing) return;
 
             int currentTextId;
             int.TryParse(txtResult.Text, System.Globalization.NumberStyles.AllowHexSpecifier, null, out currentTextId);
 
-            isrRefresh = true;
+            isRefreshing = true;
 
             if (currentTextId != CurrentRadioButtonId)
             {
                 txtResult.Text = CurrentRadioButtonId.ToString("X");
             }
 
-            isrRefresh = false;
+            isRefreshing = false;
         }
 
         private void txtResult_TextChanged(object sender, EventArgs e)
         {
-            if (isrRefresh) return;
+            if (isRefreshing) return;
 
             int parsedId;
             // Text that is not valid hex leaves the radio buttons unchanged.
             if (!int.TryParse(txtResult.Text, System.Globalization.NumberStyles.AllowHexSpecifier, null, out parsedId)) return;
 
-            isrRefresh = true;
+            isRefreshing = true;
 
             CurrentRadioButtonId = parsedId;
 
-            isrRefresh = false;
+            isRefreshing = false;
         }
 
         public event EventHandler RaiseClose;

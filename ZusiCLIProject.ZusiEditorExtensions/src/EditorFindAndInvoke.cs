@@ -11,13 +11,13 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
 {
     /// <summary>
     /// Discovers running editor processes and binds a MonitoredProcess to each, rescanning every
-    /// ProcessDetectorTicksPerMs milliseconds on a background thread.
+    /// MsPerProcessDetectorTick milliseconds on a background thread.
     /// </summary>
     public class EditorFindAndInvoke
     {
-        public int SmallTicksPerMs { get; set; } = 150;
-        public int BigTicksPerSmallTicks { get; set; } = 100;
-        public int ProcessDetectorTicksPerMs { get; set; } = 30000;
+        public int MsPerSmallTick { get; set; } = 150;
+        public int SmallTicksPerBigTick { get; set; } = 100;
+        public int MsPerProcessDetectorTick { get; set; } = 30000;
         public string EditorName { get; set; } = "Zusi3DEditor";
         public bool BeepDebugging { get; set; }
         public System.Threading.SynchronizationContext SynchronizationContext { get; set; } = SynchronizationContext.Current;
@@ -36,7 +36,7 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
             Thread = new Thread(() =>
             {
                 // Stop() clears Thread, so this loop ends after the current sleep; stopping can
-                // take up to ProcessDetectorTicksPerMs (30000 ms by default).
+                // take up to MsPerProcessDetectorTick (30000 ms by default).
                 while (InternalProcesses != null && Thread != null)
                 {
                     // Enumerates every process with this exact name; editors already bound to a
@@ -51,9 +51,9 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
                         monitoredProcess.Start();
                         // Staggers the start of several newly found editors by one small tick so
                         // their refresh threads do not all begin at once.
-                        Thread.Sleep(SmallTicksPerMs);
+                        Thread.Sleep(MsPerSmallTick);
                     }
-                    Thread.Sleep(ProcessDetectorTicksPerMs);
+                    Thread.Sleep(MsPerProcessDetectorTick);
                 }
                 // Cleared only after the loop exits, which is what StopAndWait polls for.
                 IsRunning = false;
@@ -134,7 +134,7 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
                 Thread = new Thread(() =>
                 {
                     // i counts small ticks; Refresh(true) runs only when i is 0, that is once
-                    // every BigTicksPerSmallTicks cycles. With 100 and 150 ms that is about every
+                    // every SmallTicksPerBigTick cycles. With 100 and 150 ms that is about every
                     // 15 s.
                     int i = 0;
                     // Also ends when the editor process exits, after which the overlay is told to
@@ -160,8 +160,8 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
                         {
                             if (i == 0) i = -1;
                         }
-                        i = (i + 1) % Parent.BigTicksPerSmallTicks;
-                        Thread.Sleep(Parent.SmallTicksPerMs);
+                        i = (i + 1) % Parent.SmallTicksPerBigTick;
+                        Thread.Sleep(Parent.MsPerSmallTick);
                     }
                     if (BoundInvoker != null) BoundInvoker.PostCloseWindowCommand();
                     IsRunning = false;

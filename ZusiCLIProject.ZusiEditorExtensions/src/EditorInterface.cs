@@ -33,10 +33,7 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
 
         public bool IsFocused()
         {
-            var fe = AutomationElement.FocusedElement.Current;
-            var element = fe;
-            var processId = element.ProcessId;
-            return processId == ProcessId;
+            return AutomationElement.FocusedElement.Current.ProcessId == ProcessId;
         }
 
         // Bedienung der Editorfenster checkBoxes
@@ -100,7 +97,7 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
         public string[] EditorTitles { get; private set; }
         public string[] EditorClassNames { get; private set; }
 
-        public void RefreshBufferdEditorTitles()
+        public void RefreshBufferedEditorTitles()
         {
             var editors = ReadCollection(AutomationElement.RootElement.FindAll(TreeScope.Children, new PropertyCondition(AutomationElement.ProcessIdProperty, ProcessId)));
             var titlebars = FindAllAutoEl(editors, TreeScope.Children, new PropertyCondition(AutomationElement.AutomationIdProperty, "TitleBar"));
@@ -181,11 +178,8 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
             invokePattern.Invoke();
         }
 
-        public void GetCurrentSignalassistentWhatever()
+        public void SelectSignalassistentFernstellbezirkKennbuchstabe()
         {
-            var editors = ReadCollection(AutomationElement.RootElement.FindAll(TreeScope.Children, new PropertyCondition(AutomationElement.ProcessIdProperty, ProcessId)));
-            var auels = FindAllAutoEl(editors, TreeScope.Element, new PropertyCondition(AutomationElement.ClassNameProperty, "TFormSignalassistent"));
-
             GetCurrentSignalassistentInvokeMethods(out var radioGroups, out var pressWeiter, out _);
             // Selects the option by that caption in the first group and then presses Weiter;
             // throws if the dialog or that option is absent.

@@ -38,12 +38,12 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
         /// 0 means nothing pending, 1 means the form sent RaiseEnde (confirm and close), and 2
         /// means it sent RaiseWeiter (fill in labels one by one).
         /// </summary>
-        private int outstandingSignalBeschriftunInvoke;
+        private int outstandingSignalBeschriftungInvoke;
         /// <summary>
         /// Handle of the assistant dialog that last got a label. A label is applied only once the
         /// editor shows a dialog with a different handle.
         /// </summary>
-        private int outstandingSignalBeschriftunHandle;
+        private int outstandingSignalBeschriftungHandle;
         /// <summary>
         /// Countdown of Refresh passes until the route file is read again. Zero means no reload is
         /// pending.
@@ -69,7 +69,7 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
 
         public event EventHandler SelectedLaengeEvent;
         public double SelectedLaenge { get; private set; }
-        public event EventHandler RefresedEvent;
+        public event EventHandler RefreshedEvent;
         public bool IsFocused { get; private set; }
         public event EventHandler IsFocusedChanged;
 
@@ -79,7 +79,7 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
         /// <param name="bigRefresh">false: Refresh wurde anhand von Invoke-Funktionen getriggert; true: anhand vom Systemtimer</param>
         public void Refresh(bool bigRefresh)
         {
-            // Ouststanding stuff
+            // Outstanding stuff
             if (outstandingBefehlsIdInvoke > 0)
             {
                 // The editor expects the ID in hexadecimal, so 255 is written as "FF".
@@ -90,12 +90,12 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
             }
 
             // Outstanding Signalassistent
-            if (outstandingSignalBeschriftunInvoke > 0)
+            if (outstandingSignalBeschriftungInvoke > 0)
             {
-                Interface.GetCurrentSignalassistentInvokeMethods(out Dictionary<string, Dictionary<string, Action>> radioGroups, out Action insertForm, out Action insertFormOk);
-                if (outstandingSignalBeschriftunInvoke == 1) // OK aus Form
+                Interface.GetCurrentSignalassistentInvokeMethods(out Dictionary<string, Dictionary<string, Action>> radioGroups, out Action pressWeiter, out Action pressEnde);
+                if (outstandingSignalBeschriftungInvoke == 1) // OK aus Form
                 {
-                    insertFormOk();
+                    pressEnde();
                     if (signalBeschriftungForm != null && !signalBeschriftungForm.IsDisposed)
                     {
                         SynchronizationContext.Post(state =>
@@ -106,19 +106,19 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
                             signalBeschriftungForm = null;
                         }, null);
                     }
-                    outstandingSignalBeschriftunInvoke = 0;
+                    outstandingSignalBeschriftungInvoke = 0;
                 }
-                else if (outstandingSignalBeschriftunInvoke == 2)
+                else if (outstandingSignalBeschriftungInvoke == 2)
                 {
                     if (signalBeschriftungForm != null && !signalBeschriftungForm.IsDisposed)
                     {
                         List<string> beschriftungen = new List<string>(signalBeschriftungForm.AssistentAuswahl);
-                        Interface.GetCurrentSignalassistentGeometry(out Rectangle rct, out int signalassistentHandle);
+                        Interface.GetCurrentSignalassistentGeometry(out _, out int signalassistentHandle);
                         if (beschriftungen.Count == 0)
-                            outstandingSignalBeschriftunInvoke = 0;
-                        else if (outstandingSignalBeschriftunHandle != signalassistentHandle)
+                            outstandingSignalBeschriftungInvoke = 0;
+                        else if (outstandingSignalBeschriftungHandle != signalassistentHandle)
                         {
-                            outstandingSignalBeschriftunHandle = signalassistentHandle;
+                            outstandingSignalBeschriftungHandle = signalassistentHandle;
                             foreach (KeyValuePair<string, Dictionary<string, Action>> kvp in radioGroups)
                             {
                                 if (kvp.Value.ContainsKey(beschriftungen[0]))
@@ -132,23 +132,23 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
                             // The form belongs to the UI thread, so the shortened list is written
                             // back through Post.
                             SynchronizationContext.Post(state => { signalBeschriftungForm.AssistentAuswahl = beschriftungen.ToArray(); }, null);
-                            insertForm();
+                            pressWeiter();
                         }
                     }
                     else
-                        outstandingSignalBeschriftunInvoke = 0;
+                        outstandingSignalBeschriftungInvoke = 0;
                 }
                 else
-                    outstandingSignalBeschriftunInvoke = 0;
+                    outstandingSignalBeschriftungInvoke = 0;
             }
 
             // Weitere Logik
-            Interface.UpdateRecentOpenWindows(out int buffCnt, out int curIdx, out bool newIdx);
-            // Window titles and class names are scanned only when the editor has a new active
-            // window or the timer fired, since the scan is costly.
-            if (newIdx || bigRefresh)
+            Interface.UpdateRecentOpenWindows(out int oldWindowCount, out int newWindowCount, out bool windowCountChanged);
+            // Window titles and class names are scanned only when the number of editor windows
+            // changed or the timer fired, since the scan is costly.
+            if (windowCountChanged || bigRefresh)
             {
-                Interface.RefreshBufferdEditorTitles();
+                Interface.RefreshBufferedEditorTitles();
                 bool newBefehlsIdWindowOpen = Interface.EditorClassNames.Contains("TFormBefehlscodeAbfragen");
                 string z3dEdit = null;
                 bool newSignalassistentWindowOpen = Interface.EditorClassNames.Contains("TFormSignalassistent");
@@ -260,7 +260,7 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
 
                 if (newSignalassistentWindowOpen)
                 {
-                    Interface.GetCurrentSignalassistentInvokeMethods(out Dictionary<string, Dictionary<string, Action>> radioGroups, out Action insertForm, out Action insertFormOk);
+                    Interface.GetCurrentSignalassistentInvokeMethods(out Dictionary<string, Dictionary<string, Action>> radioGroups, out _, out _);
                     // A new form is opened only when none exists and the dialog has one of the two
                     // known radio groups.
                     if ((signalBeschriftungForm == null || signalBeschriftungForm.IsDisposed)
@@ -322,7 +322,7 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
                             signalBeschriftungForm.Size = rct.Size;
                             signalBeschriftungForm.RaiseEnde += (object o, EventArgs e) =>
                             {
-                                outstandingSignalBeschriftunInvoke = 1;
+                                outstandingSignalBeschriftungInvoke = 1;
                             };
                             signalBeschriftungForm.RaiseWeiter += (object o, EventArgs e) =>
                             {
@@ -335,7 +335,7 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
                                         temp = "\\" + temp;
                                     SignalBeschriftung.PrepareOwnFile(signalBeschriftungForm.GenerateOwnFilePattern, signalBeschriftungForm.GenerateOwnFileSize, temp);
                                 }
-                                outstandingSignalBeschriftunInvoke = 2;
+                                outstandingSignalBeschriftungInvoke = 2;
                             };
 
                         }, null);
@@ -371,7 +371,7 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
                         }
                         return 0;
                     });
-                    // This event is posted to the UI thread. IsFocusedChanged and RefresedEvent
+                    // This event is posted to the UI thread. IsFocusedChanged and RefreshedEvent
                     // below are raised on the thread that called Refresh.
                     SynchronizationContext.Post(state => { SelectedLaengeEvent(this, new EventArgs()); }, null);
                 }
@@ -385,8 +385,8 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
                     IsFocusedChanged(this, new EventArgs());
             }
 
-            if (RefresedEvent != null)
-                RefresedEvent(this, new EventArgs());
+            if (RefreshedEvent != null)
+                RefreshedEvent(this, new EventArgs());
         }
 
         /// <summary>

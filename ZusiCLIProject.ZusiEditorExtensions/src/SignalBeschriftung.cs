@@ -49,7 +49,7 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
 
                 List<string> teile = new List<string>();
                 List<string> typ = new List<string>();
-                List<string> istillegalbefore = new List<string>("I,V,X".Split(','));
+                List<string> roemischeZiffern = new List<string>("I,V,X".Split(','));
 
                 for (int i = 0; i < beschriftung.Length; i++)
                 {
@@ -74,17 +74,17 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
                             // Once a digit has been seen, a trailing run made only of I, V and X
                             // is taken as one Roman section number (type "X") and ends the scan;
                             // "12IV" yields 1,1,X with "IV" as one part.
-                            if (typ.Contains("1") && istillegalbefore.Contains(beschriftung[i].ToString()))
+                            if (typ.Contains("1") && roemischeZiffern.Contains(beschriftung[i].ToString()))
                             {
-                                bool mightbewordbeginning = true;
+                                bool nurRoemischeZiffern = true;
                                 // Every remaining character must be I, V or X; a single other
                                 // character makes the tail plain letters instead.
                                 for (int j = i; j < beschriftung.Length; j++)
                                 {
-                                    if (!istillegalbefore.Contains(beschriftung[j].ToString()))
-                                        mightbewordbeginning = false;
+                                    if (!roemischeZiffern.Contains(beschriftung[j].ToString()))
+                                        nurRoemischeZiffern = false;
                                 }
-                                if (mightbewordbeginning)
+                                if (nurRoemischeZiffern)
                                 {
                                     teile.Add(beschriftung.Remove(0, i));
                                     typ.Add("X");
@@ -355,11 +355,7 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
         {
             get
             {
-                string inhalt = txtAssistent.Text ?? "";
-                if (inhalt.EndsWith(Environment.NewLine))
-                    inhalt = inhalt.Remove(inhalt.Length - Environment.NewLine.Length);
-                // The trimmed inhalt is not used; the split works on the raw text and
-                // RemoveEmptyEntries drops the trailing empty line anyway.
+                // RemoveEmptyEntries drops the trailing empty line.
                 return txtAssistent.Text.Split(new string[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
             }
             set
@@ -505,16 +501,16 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
                     + @"\Signals\Deutschland\Signalbeschriftung"
                 );
 
-            SignalBeschriftungsData.WriteToStandardFileResult outputhauptsignals = SignalBeschriftungsData.WriteToStandardFile(SignalBeschriftungsData.FromString(generateOwnFileSyntax), saveDirWithStartingSlash);
+            SignalBeschriftungsData.WriteToStandardFileResult geschriebeneDateien = SignalBeschriftungsData.WriteToStandardFile(SignalBeschriftungsData.FromString(generateOwnFileSyntax), saveDirWithStartingSlash);
 
 
             string path;
             if (size == 3)
-                path = outputhauptsignals.GrossRelativFileName;
+                path = geschriebeneDateien.GrossRelativFileName;
             else if (size == 2)
-                path = outputhauptsignals.MittelRelativFileName;
+                path = geschriebeneDateien.MittelRelativFileName;
             else
-                path = outputhauptsignals.KleinRelativFileName;
+                path = geschriebeneDateien.KleinRelativFileName;
 
 
             // An existing Sigbeschr_Buchstabe.signal.xml is only replaced when it carries the

@@ -220,7 +220,7 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
         /// Returns the line width as a negative number: 0.04 for each superscript or subscript,
         /// 0.08 for anything else. "A^B" gives -0.12.
         /// </summary>
-        public static float MeasureBeschirftungsDatas(IEnumerable<SignalBeschriftungsData> beschriftungsDatas)
+        public static float MeasureBeschriftungsDatas(IEnumerable<SignalBeschriftungsData> beschriftungsDatas)
         {
             var result = 0.0f;
 
@@ -250,7 +250,7 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
         /// stay valid.
         /// </summary>
         public static void UpdateVertices(
-            out List<IEnumerable<int>> polygonIndeces,
+            out List<IEnumerable<int>> polygonIndices,
             ref List<Vertex> vertices, IEnumerable<SignalBeschriftungsData> beschriftungsDatas
             )
         {
@@ -258,7 +258,7 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
             int numLines = beschriftungsDatas.Count(d => d.IsLineWrap) + 1;
             if (numLines <= 1)
             {
-                UpdateVerticesLine(out polygonIndeces, ref vertices, beschriftungsDatas, 0);
+                UpdateVerticesLine(out polygonIndices, ref vertices, beschriftungsDatas, 0);
                 return;
             }
             
@@ -266,7 +266,7 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
             // centered on Z = 0. Three lines sit at 0.28, 0 and -0.28.
             float fHoffset = (numLines - 1) * 0.14f * 2 * 0.5f;
 
-            polygonIndeces = new List<IEnumerable<int>>();
+            polygonIndices = new List<IEnumerable<int>>();
             
             List<SignalBeschriftungsData> buffer = new List<SignalBeschriftungsData>();
 
@@ -276,9 +276,9 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
                 // adds no quad.
                 if (beschriftungsData.IsLineWrap)
                 {
-                    List<IEnumerable<int>> innerPolygonIndeces;
-                    UpdateVerticesLine(out innerPolygonIndeces, ref vertices, buffer, fHoffset);
-                    polygonIndeces.AddRange(innerPolygonIndeces);
+                    List<IEnumerable<int>> innerPolygonIndices;
+                    UpdateVerticesLine(out innerPolygonIndices, ref vertices, buffer, fHoffset);
+                    polygonIndices.AddRange(innerPolygonIndices);
                     fHoffset -= 0.14f * 2;
                     buffer.Clear();
                     continue;
@@ -286,18 +286,18 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
                 buffer.Add(beschriftungsData);
             }
             
-            List<IEnumerable<int>> polygonIndecesLast;
-            UpdateVerticesLine(out polygonIndecesLast, ref vertices, buffer, fHoffset);
-            polygonIndeces.AddRange(polygonIndecesLast);
+            List<IEnumerable<int>> polygonIndicesLast;
+            UpdateVerticesLine(out polygonIndicesLast, ref vertices, buffer, fHoffset);
+            polygonIndices.AddRange(polygonIndicesLast);
         }
 
         public static void UpdateVerticesLine(
-            out List<IEnumerable<int>> polygonIndeces,
+            out List<IEnumerable<int>> polygonIndices,
             ref List<Vertex> vertices, IEnumerable<SignalBeschriftungsData> beschriftungsDatas,
             float hoffset
             )
         {
-            polygonIndeces = new List<IEnumerable<int>>();
+            polygonIndices = new List<IEnumerable<int>>();
 
             if (vertices == null)
             {
@@ -305,14 +305,14 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
             }
 
             PointF[] innertexture;
-            Location[] innervectices;
+            Location[] innerpositions;
             Location[] innernormals;
 
             var planeNormal = new PointF(0, 0);
 
             // The measure is negative, so x starts at half the line width and steps toward -Y,
             // which centers the line on Y = 0. For "AB" the width is -0.16 and x starts at 0.08.
-            var x = -MeasureBeschirftungsDatas(beschriftungsDatas) / 2;
+            var x = -MeasureBeschriftungsDatas(beschriftungsDatas) / 2;
 
             foreach (var beschriftungsData in beschriftungsDatas)
             {
@@ -354,14 +354,14 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
                     innertexture[2] = new PointF(beschriftungsData.OriginRect.Right, beschriftungsData.OriginRect.Bottom);
                     innertexture[3] = new PointF(beschriftungsData.OriginRect.Left, beschriftungsData.OriginRect.Bottom);
                 }
-                innervectices = new Location[4];
+                innerpositions = new Location[4];
                 innernormals = new Location[4];
 
                 // Every quad lies in the plane X = 0 and faces -X.
                 for (int i = 0; i < innertexture.Length; i++)
                 {
-                    innervectices[i] = new Location();
-                    innervectices[i].X = 0.0f;
+                    innerpositions[i] = new Location();
+                    innerpositions[i].X = 0.0f;
                     innernormals[i] = new Location();
                     innernormals[i].X = -1.0f;
                     innernormals[i].Y = 0.0f;
@@ -371,34 +371,34 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
                 int lowerOffs = beschriftungsData.IsSpecialLower ? 1 : 0;
 
                 // Superscripts fill the upper half, Z 0..0.14, and are 0.05 wide with a 0.04
-                // advance. That advance must match the 0.04 in MeasureBeschirftungsDatas or the
+                // advance. That advance must match the 0.04 in MeasureBeschriftungsDatas or the
                 // centering drifts.
                 if (beschriftungsData.IsUpper)
                 {
-                    innervectices[0].Y = x - 0.01f * lowerOffs;
-                    innervectices[1].Y = x - 0.05f + 0.01f * lowerOffs;
-                    innervectices[2].Y = x - 0.05f + 0.01f * lowerOffs;
-                    innervectices[3].Y = x - 0.01f * lowerOffs;
+                    innerpositions[0].Y = x - 0.01f * lowerOffs;
+                    innerpositions[1].Y = x - 0.05f + 0.01f * lowerOffs;
+                    innerpositions[2].Y = x - 0.05f + 0.01f * lowerOffs;
+                    innerpositions[3].Y = x - 0.01f * lowerOffs;
 
-                    innervectices[0].Z = hoffset + 0.14f - 0.05f * lowerOffs;
-                    innervectices[1].Z = hoffset + 0.14f - 0.05f * lowerOffs;
-                    innervectices[2].Z = hoffset + 0.00f;
-                    innervectices[3].Z = hoffset + 0.00f;
+                    innerpositions[0].Z = hoffset + 0.14f - 0.05f * lowerOffs;
+                    innerpositions[1].Z = hoffset + 0.14f - 0.05f * lowerOffs;
+                    innerpositions[2].Z = hoffset + 0.00f;
+                    innerpositions[3].Z = hoffset + 0.00f;
 
 
                     x -= 0.04f;
                 }
                 else if (beschriftungsData.IsLower)
                 {
-                    innervectices[0].Y = x - 0.01f * lowerOffs;
-                    innervectices[1].Y = x - 0.05f + 0.01f * lowerOffs;
-                    innervectices[2].Y = x - 0.05f + 0.01f * lowerOffs;
-                    innervectices[3].Y = x - 0.01f * lowerOffs;
+                    innerpositions[0].Y = x - 0.01f * lowerOffs;
+                    innerpositions[1].Y = x - 0.05f + 0.01f * lowerOffs;
+                    innerpositions[2].Y = x - 0.05f + 0.01f * lowerOffs;
+                    innerpositions[3].Y = x - 0.01f * lowerOffs;
 
-                    innervectices[0].Z = hoffset + 0.00f - 0.05f * lowerOffs;
-                    innervectices[1].Z = hoffset + 0.00f - 0.05f * lowerOffs;
-                    innervectices[2].Z = hoffset + -0.14f;
-                    innervectices[3].Z = hoffset + -0.14f;
+                    innerpositions[0].Z = hoffset + 0.00f - 0.05f * lowerOffs;
+                    innerpositions[1].Z = hoffset + 0.00f - 0.05f * lowerOffs;
+                    innerpositions[2].Z = hoffset + -0.14f;
+                    innerpositions[3].Z = hoffset + -0.14f;
 
                     x -= 0.04f;
                 }
@@ -407,15 +407,15 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
                     // Full-height glyphs span Z -0.14..0.14 and are 0.10 wide but advance only
                     // 0.08, so neighbours overlap by 0.02. Glyphs from the lowercase table lose
                     // 0.02 on each side, their top drops to 0.02 and their bottom rises to -0.13.
-                    innervectices[0].Y = x - 0.02f * lowerOffs;
-                    innervectices[1].Y = x - 0.10f + 0.02f * lowerOffs;
-                    innervectices[2].Y = x - 0.10f + 0.02f * lowerOffs;
-                    innervectices[3].Y = x - 0.02f * lowerOffs;
+                    innerpositions[0].Y = x - 0.02f * lowerOffs;
+                    innerpositions[1].Y = x - 0.10f + 0.02f * lowerOffs;
+                    innerpositions[2].Y = x - 0.10f + 0.02f * lowerOffs;
+                    innerpositions[3].Y = x - 0.02f * lowerOffs;
 
-                    innervectices[0].Z = hoffset + 0.14f - 0.12f * lowerOffs;
-                    innervectices[1].Z = hoffset + 0.14f - 0.12f * lowerOffs;
-                    innervectices[2].Z = hoffset + -0.14f + 0.01f * lowerOffs;
-                    innervectices[3].Z = hoffset + -0.14f + 0.01f * lowerOffs;
+                    innerpositions[0].Z = hoffset + 0.14f - 0.12f * lowerOffs;
+                    innerpositions[1].Z = hoffset + 0.14f - 0.12f * lowerOffs;
+                    innerpositions[2].Z = hoffset + -0.14f + 0.01f * lowerOffs;
+                    innerpositions[3].Z = hoffset + -0.14f + 0.01f * lowerOffs;
 
                     x -= 0.08f;
                 }
@@ -423,59 +423,59 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
                 // Blanks have already advanced x but add no quad.
                 if (!beschriftungsData.IsBlank)
                 {
-                    Vertex[] innermeshyruns = new Vertex[4];
+                    Vertex[] innervertices = new Vertex[4];
                     for (int i = 0; i < innertexture.Length; i++)
                     {
-                        innermeshyruns[i] = new Vertex();
-                        innermeshyruns[i].Location = innervectices[i];
-                        innermeshyruns[i].Normal = innernormals[i];
-                        innermeshyruns[i].Texture1 = innertexture[i];
-                        innermeshyruns[i].Texture2 = planeNormal;
+                        innervertices[i] = new Vertex();
+                        innervertices[i].Location = innerpositions[i];
+                        innervertices[i].Normal = innernormals[i];
+                        innervertices[i].Texture1 = innertexture[i];
+                        innervertices[i].Texture2 = planeNormal;
                     }
 
-                    var innerpolygonindeces = new int[4];
+                    var innerpolygonindices = new int[4];
                     for (int i = 0; i < innertexture.Length; i++)
                     {
                         // IndexOf compares through Vertex.Equals, so corners with the same
                         // position, normal and texture share one index. The search is linear for
                         // each corner.
-                        int index = vertices.IndexOf(innermeshyruns[i]);
+                        int index = vertices.IndexOf(innervertices[i]);
                         if (index < 0)
                         {
                             index = vertices.Count;
-                            vertices.Add(innermeshyruns[i]);
+                            vertices.Add(innervertices[i]);
                         }
-                        innerpolygonindeces[i] = index;
+                        innerpolygonindices[i] = index;
                     }
 
-                    polygonIndeces.Add(innerpolygonindeces);
+                    polygonIndices.Add(innerpolygonindices);
                 }
             }
         }
 
-        public static List<int> Triangulate(IEnumerable<IEnumerable<int>> polygonIndeces)
+        public static List<int> Triangulate(IEnumerable<IEnumerable<int>> polygonIndices)
         {
             var result = new List<int>();
 
-            foreach (var polygon in polygonIndeces)
+            foreach (var polygon in polygonIndices)
             {
-                var polyindeces = new List<int>(polygon);
+                var polyindices = new List<int>(polygon);
 
                 // Takes vertices alternately from the front and the back. A quad [a,b,c,d] gives
                 // (a,b,d) then (b,c,d), six indices. A five-gon [a..e] gives (a,b,e), (b,d,e),
                 // (b,c,d). Polygons with fewer than three indices add nothing.
-                while (polyindeces.Count > 2)
+                while (polyindices.Count > 2)
                 {
-                    result.Add(polyindeces[0]);
-                    result.Add(polyindeces[1]);
-                    result.Add(polyindeces[polyindeces.Count - 1]);
-                    polyindeces.RemoveAt(0);
-                    if (polyindeces.Count > 2)
+                    result.Add(polyindices[0]);
+                    result.Add(polyindices[1]);
+                    result.Add(polyindices[polyindices.Count - 1]);
+                    polyindices.RemoveAt(0);
+                    if (polyindices.Count > 2)
                     {
-                        result.Add(polyindeces[0]);
-                        result.Add(polyindeces[polyindeces.Count - 2]);
-                        result.Add(polyindeces[polyindeces.Count - 1]);
-                        polyindeces.RemoveAt(polyindeces.Count - 1);
+                        result.Add(polyindices[0]);
+                        result.Add(polyindices[polyindices.Count - 2]);
+                        result.Add(polyindices[polyindices.Count - 1]);
+                        polyindices.RemoveAt(polyindices.Count - 1);
                     }
 
                 }
@@ -616,7 +616,7 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
 
             UpdateVertices(out polyind, ref vertices, data);
 
-            var indeces = Triangulate(polyind);
+            var indices = Triangulate(polyind);
 
             // Empty data gives an empty name, so the files are named only by their extensions.
             var filenamebeschriftung = GetFileNameBeschriftung(
@@ -637,14 +637,10 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
             using (var stream = File.Create(zusiDataDirs[0] + saveDirWithStartingSlash + "\\TextBasis\\" + filenamebeschriftung + ".lod1.lsb"))
             {
                 //write vertex buffer
-                var t_vertices = vertices;
-
-                SignalBeschriftungsData.Vertex.MultiDataToStream(stream, t_vertices);
+                SignalBeschriftungsData.Vertex.MultiDataToStream(stream, vertices);
 
                 //write index buffer
-                var t_indeces = indeces;
-
-                SignalBeschriftungsData.Vertex.IndecesToStream(stream, t_indeces);
+                SignalBeschriftungsData.Vertex.IndicesToStream(stream, indices);
             }
 
             // copy and modify the xml description files ...
@@ -663,7 +659,7 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
             // The template holds the counts of one quad, 4 vertices and 6 indices. Only that exact
             // text is replaced, so a template with other counts keeps them.
             aend = aend.Replace("MeshV=\"4\"", "MeshV =\"" + vertices.Count.ToString() + "\"");
-            aend = aend.Replace("MeshI=\"6\"", "MeshI =\"" + indeces.Count.ToString() + "\"");
+            aend = aend.Replace("MeshI=\"6\"", "MeshI =\"" + indices.Count.ToString() + "\"");
 
             aend = aend.Replace("</Info>", infoEnd_Replacement);
 
@@ -685,7 +681,7 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
 
 
             aend = aend.Replace("MeshV=\"4\"", "MeshV =\"" + vertices.Count.ToString() + "\"");
-            aend = aend.Replace("MeshI=\"6\"", "MeshI =\"" + indeces.Count.ToString() + "\"");
+            aend = aend.Replace("MeshI=\"6\"", "MeshI =\"" + indices.Count.ToString() + "\"");
 
             aend = aend.Replace("</Info>", infoEnd_Replacement);
 
@@ -706,7 +702,7 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
 
 
             aend = aend.Replace("MeshV=\"4\"", "MeshV =\"" + vertices.Count.ToString() + "\"");
-            aend = aend.Replace("MeshI=\"6\"", "MeshI =\"" + indeces.Count.ToString() + "\"");
+            aend = aend.Replace("MeshI=\"6\"", "MeshI =\"" + indices.Count.ToString() + "\"");
 
             aend = aend.Replace("</Info>", infoEnd_Replacement);
 
@@ -725,7 +721,7 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
 
 
             aend = aend.Replace("MeshV=\"4\"", "MeshV =\"" + vertices.Count.ToString() + "\"");
-            aend = aend.Replace("MeshI=\"6\"", "MeshI =\"" + indeces.Count.ToString() + "\"");
+            aend = aend.Replace("MeshI=\"6\"", "MeshI =\"" + indices.Count.ToString() + "\"");
 
             aend = aend.Replace("</Info>", infoEnd_Replacement);
 
@@ -768,12 +764,12 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
 
                 // Location and Normal must be present or absent on both sides before their
                 // coordinates are compared.
-                if (((object)Location == null) != ((object)o.Location == null) || ((object)Normal == null) != ((object)o.Normal == null))
+                if ((Location == null) != (o.Location == null) || (Normal == null) != (o.Normal == null))
                 {
                     return false;
                 }
 
-                if ((object)Location != null)
+                if (Location != null)
                 {
                     if (Location.X != o.Location.X || Location.Y != o.Location.Y || Location.Z != o.Location.Z)
                     {
@@ -781,7 +777,7 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
                     }
                 }
 
-                if ((object)Normal != null)
+                if (Normal != null)
                 {
                     if (Normal.X != o.Normal.X || Normal.Y != o.Normal.Y || Normal.Z != o.Normal.Z)
                     {
@@ -797,11 +793,11 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
             {
                 // XORs the same fields Equals compares, so equal vertices always hash equally.
                 int res = Texture1.GetHashCode() ^ Texture2.GetHashCode();
-                if ((object)Location != null)
+                if (Location != null)
                 {
                     res = res ^ Location.X.GetHashCode() ^ Location.Y.GetHashCode() ^ Location.Z.GetHashCode();
                 }
-                if ((object)Normal != null)
+                if (Normal != null)
                 {
                     res = res ^ Normal.X.GetHashCode() ^ Normal.Y.GetHashCode() ^ Normal.Z.GetHashCode();
                 }
@@ -812,13 +808,13 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
             {
                 // Each vertex is always ten floats, 40 bytes. A missing Location or Normal is
                 // written as zeros so the stride never changes.
-                stream.Write(BitConverter.GetBytes((object)this.Location != null ? this.Location.X : 0.0f), 0, 4);
-                stream.Write(BitConverter.GetBytes((object)this.Location != null ? this.Location.Y : 0.0f), 0, 4);
-                stream.Write(BitConverter.GetBytes((object)this.Location != null ? this.Location.Z : 0.0f), 0, 4);
+                stream.Write(BitConverter.GetBytes(Location != null ? this.Location.X : 0.0f), 0, 4);
+                stream.Write(BitConverter.GetBytes(Location != null ? this.Location.Y : 0.0f), 0, 4);
+                stream.Write(BitConverter.GetBytes(Location != null ? this.Location.Z : 0.0f), 0, 4);
 
-                stream.Write(BitConverter.GetBytes((object)Normal != null ? Normal.X : 0.0f), 0, 4);
-                stream.Write(BitConverter.GetBytes((object)Normal != null ? Normal.Y : 0.0f), 0, 4);
-                stream.Write(BitConverter.GetBytes((object)Normal != null ? Normal.Z : 0.0f), 0, 4);
+                stream.Write(BitConverter.GetBytes(Normal != null ? Normal.X : 0.0f), 0, 4);
+                stream.Write(BitConverter.GetBytes(Normal != null ? Normal.Y : 0.0f), 0, 4);
+                stream.Write(BitConverter.GetBytes(Normal != null ? Normal.Z : 0.0f), 0, 4);
 
                 stream.Write(BitConverter.GetBytes(Texture1.X), 0, 4);
                 stream.Write(BitConverter.GetBytes(Texture1.Y), 0, 4);
@@ -835,9 +831,9 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
                 }
             }
 
-            public static void IndecesToStream(Stream stream, IEnumerable<int> vertexIndeces)
+            public static void IndicesToStream(Stream stream, IEnumerable<int> vertexIndices)
             {
-                foreach (var ind in vertexIndeces)
+                foreach (var ind in vertexIndices)
                 {
                     // Only the low 16 bits of each index are written, so the vertex list must stay
                     // below 65536 entries for the index buffer to match it.

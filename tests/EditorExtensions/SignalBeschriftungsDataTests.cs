@@ -60,7 +60,7 @@ namespace ZusiCLIProject.Tests.EditorExtensions
 
             var data = SignalBeschriftungsData.FromString("A^(bc)d");
             Assert.Equal(new[] { false, true, true, false }, data.ConvertAll(d => d.IsUpper));
-            Assert.Equal(-0.24f, SignalBeschriftungsData.MeasureBeschirftungsDatas(data), 4);
+            Assert.Equal(-0.24f, SignalBeschriftungsData.MeasureBeschriftungsDatas(data), 4);
             Assert.Equal(new[] { 0, 1, 4, 1, 3, 4, 1, 2, 3 }, SignalBeschriftungsData.Triangulate(new[] { new[] { 0, 1, 2, 3, 4 }, new[] { 5, 6 } }));
         }
     }
