@@ -637,14 +637,14 @@ namespace ZusiCLIProject.FileLibrary.Zusi3
             Buchfahrplan bfSortFirst = null;
             Buchfahrplan bfSortSecond = null;
             Dictionary<string, string> uniqueCont = new Dictionary<string, string>(); 
-            List<string> uniqueFount = new List<string>(); 
+            List<string> uniqueFound = new List<string>(); 
             if (!useCache)
-                uniqueFount = null;
+                uniqueFound = null;
             else if (System.IO.File.Exists("content_unique.txt"))
             {
                 var content = System.IO.File.ReadAllText("content_unique.txt");
                 testfiles = content.Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
-                uniqueFount = null;
+                uniqueFound = null;
             }
             foreach (string testfile in testfiles)
             {
@@ -664,12 +664,12 @@ namespace ZusiCLIProject.FileLibrary.Zusi3
                         if (bfpl.Nummer == "5006")
                             bfSortSecondTmp = bfSortSecond;
 
-                        if (uniqueFount != null)
+                        if (uniqueFound != null)
                         {
                             // The full text of all four layouts is used as a key to skip
                             // timetables whose output duplicates an earlier one.
-                            var splitertext = EntrysToString(CreateDefaultDE1965Config(false), null, null, bfpl, true) + EntrysToString(CreateDefaultDE1979Config(false), null, null, bfpl, true) + EntrysToString(CreateDefaultDE2006Config(false), null, null, bfpl, true) + EntrysToString(CreateDefaultATConfig(false), null, null, bfpl, true);
-                            if (uniqueCont.ContainsKey(splitertext))
+                            var allLayoutsText = EntrysToString(CreateDefaultDE1965Config(false), null, null, bfpl, true) + EntrysToString(CreateDefaultDE1979Config(false), null, null, bfpl, true) + EntrysToString(CreateDefaultDE2006Config(false), null, null, bfpl, true) + EntrysToString(CreateDefaultATConfig(false), null, null, bfpl, true);
+                            if (uniqueCont.ContainsKey(allLayoutsText))
                             {
                                 Console.WriteLine("NO.. {1} {0}", bfpl.Nummer, bfpl.Gattung);
                                 continue;
@@ -680,8 +680,8 @@ namespace ZusiCLIProject.FileLibrary.Zusi3
                                 Directory.CreateDirectory(Path.GetDirectoryName("BuchfplTempResults\\" + name));
                                 if (!File.Exists("BuchfplTempResults\\" + name))
                                     File.Copy(testfile, "BuchfplTempResults\\" + name);
-                                uniqueCont.Add(splitertext, testfile);
-                                uniqueFount.Add(testfile);
+                                uniqueCont.Add(allLayoutsText, testfile);
+                                uniqueFound.Add(testfile);
                             }
                         }
                         else
@@ -731,8 +731,8 @@ namespace ZusiCLIProject.FileLibrary.Zusi3
                     }
                 }
             }
-            if (uniqueFount != null)
-                System.IO.File.WriteAllText("content_unique.txt", string.Join(Environment.NewLine, uniqueFount.ToArray()));
+            if (uniqueFound != null)
+                System.IO.File.WriteAllText("content_unique.txt", string.Join(Environment.NewLine, uniqueFound.ToArray()));
             TranslationSaveCapture("Translation_German.txt");
         }
 
@@ -1149,7 +1149,7 @@ namespace ZusiCLIProject.FileLibrary.Zusi3
             return EntrysToString(settings, null, this, null, false);
         }
 
-        private static void CreateTableHeaders(List<string> sb, LineStringConversionSettings settings, bool useTwoBfpl, bool gnt)
+        private static void CreateTableHeaders(List<string> lines, LineStringConversionSettings settings, bool useTwoBfpl, bool gnt)
         {
             string colSetup1 = settings.UseDotStyleFor3 ? "abcdefghijklmnop\t" : "\t";
             string colSetup2 = settings.Use3b ? "150,0\t" : "";
@@ -1222,7 +1222,7 @@ namespace ZusiCLIProject.FileLibrary.Zusi3
                     histyle = histyle.Remove(histyle.Length - 1) + joined;
                 else
                     histyle += joined.Remove(0, 1);
-                sb.Add(header + "invisible,width-calculaion-helper-line,multipage-repeat" + histyle);
+                lines.Add(header + "invisible,width-calculaion-helper-line,multipage-repeat" + histyle);
             }
 
             string colSetup5 = settings.Use3b ? "3a\t3b\t" : "3\t";
@@ -1237,7 +1237,7 @@ namespace ZusiCLIProject.FileLibrary.Zusi3
                 histyle = "\tsmall-above,small-below,c,multipage-repeat" + histyle;
             else
                 histyle = "\tbig-above,big-below,c,multipage-repeat" + histyle;
-            sb.Add(colSetup7 + (gnt ? "1a\t2a\t1b\t2b\t" : "1\t2\t") + colSetup5 + "4\t5" + colSetup6 + histyle);
+            lines.Add(colSetup7 + (gnt ? "1a\t2a\t1b\t2b\t" : "1\t2\t") + colSetup5 + "4\t5" + colSetup6 + histyle);
         }
 
         /// <summary>
@@ -1273,7 +1273,7 @@ namespace ZusiCLIProject.FileLibrary.Zusi3
                 d = right;
             settings = d.ApplyAuto(settings);
 
-            List<string> sb = new List<string>();
+            List<string> lines = new List<string>();
         
             FplZeile lastZ1 = null;
             FplZeile lastZ2 = null;
@@ -1284,7 +1284,7 @@ namespace ZusiCLIProject.FileLibrary.Zusi3
                 unitmax = Math.Min(unitmax, 44.444447f);
             if (!settings.ShowTrainexeedingSpeed)
                 unitmax = Math.Min(unitmax, d.spMax);
-            CreateTableHeaders(sb, settings, useTwoBfpl, settings.Use1ab2abAlways);
+            CreateTableHeaders(lines, settings, useTwoBfpl, settings.Use1ab2abAlways);
             Dictionary<FplZeile, object> gwbEintreaege = null;
             // Gwb rows are looked for once on the raw rows and again on the cleaned rows below,
             // passing the first result so that merged rows keep their flag.
@@ -1318,26 +1318,23 @@ namespace ZusiCLIProject.FileLibrary.Zusi3
                 allEntrysRGMerged2 = new List<FplZeile>();
             }
             List<FplZeile> allEntrysRGMerged1_2 = new List<FplZeile>();
-            foreach (var entry in allEntrysRGMerged)
+            foreach (var z1 in allEntrysRGMerged)
             {
-                FplZeile z1 = entry;
                 // Counter-track rows (value 3) are dropped unless Ggl data is wanted for them.
                 if (!useGglFilter(z1) && z1.FplRglGgl.HasValue && z1.FplRglGgl.Value == 3)
                     continue;
                 allEntrysRGMerged1_2.Add(z1);
             }
             List<FplZeile> allEntrysRGMerged1_1 = new List<FplZeile>();
-            foreach (var entry in allEntrysRGMerged1)
+            foreach (var z1 in allEntrysRGMerged1)
             {
-                FplZeile z1 = entry;
                 if (!useGglFilter(z1) && z1.FplRglGgl.HasValue && z1.FplRglGgl.Value == 3)
                     continue;
                 allEntrysRGMerged1_1.Add(z1);
             }
             List<FplZeile> allEntrysRGMerged1_3 = new List<FplZeile>();
-            foreach (var entry in allEntrysRGMerged2)
+            foreach (var z1 in allEntrysRGMerged2)
             {
-                FplZeile z1 = entry;
                 if (!useGglFilter(z1) && z1.FplRglGgl.HasValue && z1.FplRglGgl.Value == 3)
                     continue;
                 allEntrysRGMerged1_3.Add(z1);
@@ -1378,9 +1375,8 @@ namespace ZusiCLIProject.FileLibrary.Zusi3
             LineStringConversionSettings settings1 = settings;
             settings1.ShowNameRechts = false;
             int currentIndex = -1;
-            foreach (var entry in verticalSpacingCleanup)
+            foreach (var z1 in verticalSpacingCleanup)
             {
-                FplZeile z1 = entry;
                 currentIndex++;
                 if (!useGglFilter(z1) && z1.FplRglGgl.HasValue && z1.FplRglGgl.Value == 3)
                     continue;
@@ -1406,19 +1402,19 @@ namespace ZusiCLIProject.FileLibrary.Zusi3
                     if (f2)
                         f2 = false;
                     else if (!settings.ShowStyleInformation)
-                        sb.Add(s1);
+                        lines.Add(s1);
                     else
-                        sb.Add(s1 + s2);
+                        lines.Add(s1 + s2);
                 }
                 else if (f2)
                     f2 = false;
                 else
-                    sb.Add(z1.ToString(set, lastZ1, z2gwb, lastZ2, z3gwb, z1gwb, saegenlinienArray, speedingArrayR, speedingArrayG, speedingArrayGNTD, speedingArrayGNTG, currentIndex + 3, ref saegenlinienBisher1_2, ref saegenlinienBisher2_2, rechtsReloc, footnotes));
+                    lines.Add(z1.ToString(set, lastZ1, z2gwb, lastZ2, z3gwb, z1gwb, saegenlinienArray, speedingArrayR, speedingArrayG, speedingArrayGNTD, speedingArrayGNTG, currentIndex + 3, ref saegenlinienBisher1_2, ref saegenlinienBisher2_2, rechtsReloc, footnotes));
                 lastZ2 = lastZ1;
                 lastZ1 = z1;
             }
             if (footnotes.Count > 0)
-                sb.Add("");
+                lines.Add("");
             int fNr = 0;
             foreach (string note in footnotes)
             {
@@ -1438,9 +1434,9 @@ namespace ZusiCLIProject.FileLibrary.Zusi3
                 text += ") " + note;
                 if (settings.ShowStyleInformation)
                     text += "\tfootnote-defines-" + fNr;
-                sb.Add(text);
+                lines.Add(text);
             }
-            return string.Join(Environment.NewLine, sb.ToArray());
+            return string.Join(Environment.NewLine, lines.ToArray());
         }
 
         /// <summary>
@@ -1573,9 +1569,8 @@ namespace ZusiCLIProject.FileLibrary.Zusi3
 
             List<FplZeile> tmpEintraege = new List<FplZeile>();
             bool foundGwb = false;
-            foreach (var z in allEntrys)
+            foreach (var z1 in allEntrys)
             {
-                FplZeile z1 = (FplZeile)z;
                 if (!z1.FplRglGgl.HasValue || z1.FplRglGgl.Value == 0)
                 {
                     if (foundGwb)
@@ -1605,9 +1600,8 @@ namespace ZusiCLIProject.FileLibrary.Zusi3
                 eintraege.AddRange(tmpEintraege);
 
             Dictionary<FplZeile, object> result = new Dictionary<FplZeile,object>();
-            foreach (var z in eintraege)
+            foreach (var z1 in eintraege)
             {
-                FplZeile z1 = (FplZeile)z;
                 result.Add(z1, null);
             }
             return result;
@@ -1668,9 +1662,8 @@ namespace ZusiCLIProject.FileLibrary.Zusi3
             speedingTableG.Add(lastSpeedingG);
             FplZeile lastZ1 = null;
             FplZeile lastT1 = null;
-            foreach (var entry in allEntrysRGMerged)
+            foreach (var z1 in allEntrysRGMerged)
             {
-                FplZeile z1 = (FplZeile)entry;
                 FplZeile z1gwb = useGglData(z1) ? (zugehoerigesGgl.ContainsKey(z1) ? zugehoerigesGgl[z1] : null) : null;
                 FplZeile z2gwb = useGglData(lastZ1) ? (lastZ1 != null && zugehoerigesGgl.ContainsKey(lastZ1) ? zugehoerigesGgl[lastZ1] : null) : null;
                 FplZeile z3gwb = useGglData(lastT1) ? (lastT1 != null && zugehoerigesGgl.ContainsKey(lastT1) ? zugehoerigesGgl[lastT1] : null) : null;
@@ -1703,9 +1696,8 @@ namespace ZusiCLIProject.FileLibrary.Zusi3
                 return rechtsRelocation;
             FplZeile lastSeam1 = null;
             FplZeile lastRechts1 = null;
-            foreach (var entry in allEntrysRGMerged)
+            foreach (var z1 in allEntrysRGMerged)
             {
-                FplZeile z1 = (FplZeile)entry;
                 bool gwbFound = z1.FplRglGgl.HasValue && z1.FplRglGgl.Value == 3;
                 if (gwbFound)
                     continue;
@@ -2214,13 +2206,13 @@ namespace ZusiCLIProject.FileLibrary.Zusi3
             {
                 string[] splits = (BR ?? "").Split(new string[]{"+"}, StringSplitOptions.RemoveEmptyEntries);
                 LaengeLoks = 0;
-                foreach (var loklok in splits)
+                foreach (var lok in splits)
                 {
                     // Each part of BR starting with 1 or 2, or E/V not followed by T, adds 19.58
                     // m. For example, "101+218" gives 39.16 m, capped at Laenge.
-                    if (loklok.Trim().StartsWith("1") || loklok.Trim().StartsWith("2"))
+                    if (lok.Trim().StartsWith("1") || lok.Trim().StartsWith("2"))
                         LaengeLoks += 19.58f;
-                    if ((loklok.Trim().StartsWith("E") || loklok.Trim().StartsWith("V")) && loklok.Trim().Length > 2 && loklok.Trim()[1] != 'T')
+                    if ((lok.Trim().StartsWith("E") || lok.Trim().StartsWith("V")) && lok.Trim().Length > 2 && lok.Trim()[1] != 'T')
                         LaengeLoks += 19.58f;
                 }
                 LaengeLoks = Math.Min(LaengeLoks, Laenge);
@@ -2298,14 +2290,14 @@ namespace ZusiCLIProject.FileLibrary.Zusi3
                 if(includeIcon)
                 if (t.FplIcon != null && (t.ContainsIcon(3) || t.ContainsIcon(4)))
                 {
-                    List<FplZeile.EntryIcon> lel = new List<FplZeile.EntryIcon>();
+                    List<FplZeile.EntryIcon> icons = new List<FplZeile.EntryIcon>();
                     foreach (var to in t.FplIcon)
                     {
                         if (to.FplIconNr == 3 || to.FplIconNr == 4)
                             continue;
-                        lel.Add(to);
+                        icons.Add(to);
                     }
-                    t.FplIcon = lel.ToArray();
+                    t.FplIcon = icons.ToArray();
                 }
             }
             GNTSpalte = false;
@@ -2453,8 +2445,8 @@ namespace ZusiCLIProject.FileLibrary.Zusi3
                     // The split point is a Zuglauf part spread evenly over the numbers. For
                     // example, with 3 numbers and 5 parts, i = 0 gives part 1 and i = 1 gives part
                     // 2.
-                    int refLuck = 1 + i * (zuglaufParts.Length - 1) / allNumbs.Length;
-                    string searchItem = zuglaufParts[refLuck];
+                    int zuglaufSplit = 1 + i * (zuglaufParts.Length - 1) / allNumbs.Length;
+                    string searchItem = zuglaufParts[zuglaufSplit];
                     for (int j = 0; j < bfNames.Count; j++)
                     {
                         // Stations are searched from the middle outward: mid, mid-1, mid+1, mid-2
@@ -2470,11 +2462,11 @@ namespace ZusiCLIProject.FileLibrary.Zusi3
                             currentInbetween = currentInbetween.Outsource(off - refOff);
                             refOff = off;
                             bfs.Add(currentInbetween);
-                            string[] parts1 = new string[refLuck + 1 - refOffRef];
+                            string[] parts1 = new string[zuglaufSplit + 1 - refOffRef];
                             Array.Copy(zuglaufParts, refOffRef, parts1, 0, parts1.Length);
-                            string[] parts2 = new string[zuglaufParts.Length - refLuck];
-                            Array.Copy(zuglaufParts, refLuck, parts2, 0, parts2.Length);
-                            refOffRef = refLuck;
+                            string[] parts2 = new string[zuglaufParts.Length - zuglaufSplit];
+                            Array.Copy(zuglaufParts, zuglaufSplit, parts2, 0, parts2.Length);
+                            refOffRef = zuglaufSplit;
                             bak.Zuglauf = string.Join(" - ", parts1);
                             currentInbetween.Zuglauf = string.Join(" - ", parts2);
                             bak.Nummer = allNumbs[i];

@@ -84,8 +84,7 @@ namespace ZusiCLIProject.FileLibrary.Zusi3 {
 				int[] sagezahn1 = null;
 				bool[] tunnel = null;
 				int columnCount = 0;
-				foreach (var l in lines) {
-					var line = l;
+				foreach (var line in lines) {
 					// Lines tagged no-width-calculation anywhere in their style are left out of
 					// the column count.
 					if (new List<string>(line.Split(new[] { "\t", ",", "|", "!", "." }, StringSplitOptions.None)).Contains("no-width-calculation"))
@@ -95,8 +94,7 @@ namespace ZusiCLIProject.FileLibrary.Zusi3 {
 					columnCount = Math.Max(columnCount, line.Split(new[] { "\t" }, StringSplitOptions.None).Length - (noStyle ? 0 : 1));
 				}
 				int largestInvisibleWidth = 0;
-				foreach (var l in lines) {
-					var line = l;
+				foreach (var line in lines) {
 					var oneLine = new List<string>(line.Split(new[] { "\t" }, StringSplitOptions.None));
 					string style;
 					if (noStyle || oneLine.Count <= 1)
@@ -165,8 +163,7 @@ namespace ZusiCLIProject.FileLibrary.Zusi3 {
 						tableWidths[i] = Math.Max(tableWidths[i], len);
 					}
 				}
-				foreach (var l in lines) {
-					var line = l;
+				foreach (var line in lines) {
 					var oneLine = new List<string>(line.Split(new[] { "\t" }, StringSplitOptions.None));
 					string style;
 					if (noStyle || oneLine.Count <= 1)
@@ -312,8 +309,7 @@ namespace ZusiCLIProject.FileLibrary.Zusi3 {
 			int heightSum = HeightSpacing;
 			var gridLngs = new List<char[]>();
 			var backlightBlocks = new List<bool[]>();
-			foreach (var l in lines) {
-				var line = l;
+			foreach (var line in lines) {
 				var oneLine = new List<string>(line.Split(new[] { "\t" }, StringSplitOptions.None));
 				string style;
 				if (noStyle || oneLine.Count <= 1)
@@ -359,8 +355,7 @@ namespace ZusiCLIProject.FileLibrary.Zusi3 {
 			}
 
 			heightSum = HeightSpacing;
-			foreach (var l in lines) {
-				var line = l;
+			foreach (var line in lines) {
 				var oneLine = new List<string>(line.Split(new[] { "\t" }, StringSplitOptions.None));
 				string style;
 				if (noStyle || oneLine.Count <= 1)
@@ -422,8 +417,7 @@ namespace ZusiCLIProject.FileLibrary.Zusi3 {
 			int heightSum = HeightSpacing;
 			Pen sagePen = new Pen(Color.Black, DrawingLines);
 
-			foreach (var l in lines) {
-				var line = l;
+			foreach (var line in lines) {
 				var oneLine = new List<string>(line.Split(new[] { "\t" }, StringSplitOptions.None));
 				string style;
 				if (noStyle || oneLine.Count <= 1)
@@ -475,8 +469,7 @@ namespace ZusiCLIProject.FileLibrary.Zusi3 {
 			int heightSum = HeightSpacing;
 			Pen sagePen = new Pen(Color.Black, DrawingLines);
 
-			foreach (var l in lines) {
-				var line = l;
+			foreach (var line in lines) {
 				var oneLine = new List<string>(line.Split(new[] { "\t" }, StringSplitOptions.None));
 				string style;
 				if (noStyle || oneLine.Count <= 1)
@@ -539,8 +532,7 @@ namespace ZusiCLIProject.FileLibrary.Zusi3 {
 		}
 		private void DrawText(List<string> lines, bool noStyle, int[] tableSize, Graphics gr, int paperTotalWidth, int[] saegezaehne, bool[] tunnel) {
 			int heightSum = HeightSpacing;
-			foreach (var l in lines) {
-				var line = l;
+			foreach (var line in lines) {
 				var oneLine = new List<string>(line.Split(new[] { "\t" }, StringSplitOptions.None));
 				string style;
 				if (noStyle || oneLine.Count <= 1)
@@ -698,8 +690,7 @@ namespace ZusiCLIProject.FileLibrary.Zusi3 {
 				var lines = new List<string>(content.Split(new[] { Environment.NewLine }, StringSplitOptions.None));
 				int[] sagezahn1 = null;
 				bool[] tunnel = null;
-				foreach (var l in lines) {
-					var line = l;
+				foreach (var line in lines) {
 					var oneLine = new List<string>(line.Split(new[] { "\t" }, StringSplitOptions.None));
 					string style;
 					if (noStyle || oneLine.Count <= 1)
@@ -1174,8 +1165,7 @@ namespace ZusiCLIProject.FileLibrary.Zusi3 {
 							}
 						for (int j = 0; j < maxJ; j++) {
 							var add2 = new List<string>();
-							foreach (var t in accumulateLines1) {
-								var ss = t;
+							foreach (var ss in accumulateLines1) {
 								if (ss.Count > j)
 									add2.Add(ss[j]);
 								else
@@ -1185,8 +1175,7 @@ namespace ZusiCLIProject.FileLibrary.Zusi3 {
 							var a1 = new List<string>();
 							if (arrowsTrains.Count > 0) {
 								a1.Add(arrowsTrains[0]);
-								foreach (var t in accumulateLines2) {
-									var ss = t;
+								foreach (var ss in accumulateLines2) {
 									k++;
 									string a2;
 									if (ss.Count > j) {

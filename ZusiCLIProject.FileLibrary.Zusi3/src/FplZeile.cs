@@ -1365,20 +1365,20 @@ namespace ZusiCLIProject.FileLibrary.Zusi3
 				if (settings.Use3b) stCols.Add(new List<string>());
 				if (isGNotNull)
 				{
-					string string1;
-					if (FplvMax.vMaxTyp == 2 || FplvMax.vMaxTyp == 3) string1 = " _ _";
-					else string1 = " __";
-					if (settings.ShowSpeedHeighleit) string1 = string1.Replace("_", "-");
-					stCols[settings.Use2ForSpeed ? 1 : 0].Add(string1);
+					string striche;
+					if (FplvMax.vMaxTyp == 2 || FplvMax.vMaxTyp == 3) striche = " _ _";
+					else striche = " __";
+					if (settings.ShowSpeedHeighleit) striche = striche.Replace("_", "-");
+					stCols[settings.Use2ForSpeed ? 1 : 0].Add(striche);
 					if (settings.ShowSpeedHeighleit) stCols[settings.Use2ForSpeed ? 0 : 1].Add("b");
 				}
 				else if (is2GNotNull)
 				{
-					string string1;
-					if (gglEntry.FplvMax.vMaxTyp == 2 || gglEntry.FplvMax.vMaxTyp == 3) string1 = " _ _";
-					else string1 = " __";
-					if (settings.ShowSpeedHeighleit) string1 = string1.Replace("_", "-");
-					stCols[settings.Use2ForSpeed ? 1 : 0].Add(string1);
+					string striche;
+					if (gglEntry.FplvMax.vMaxTyp == 2 || gglEntry.FplvMax.vMaxTyp == 3) striche = " _ _";
+					else striche = " __";
+					if (settings.ShowSpeedHeighleit) striche = striche.Replace("_", "-");
+					stCols[settings.Use2ForSpeed ? 1 : 0].Add(striche);
 					if (settings.ShowSpeedHeighleit) stCols[settings.Use2ForSpeed ? 0 : 1].Add("b");
 				}
 				if (bufferdColumnTwoIsRcA)
@@ -1393,20 +1393,20 @@ namespace ZusiCLIProject.FileLibrary.Zusi3
 				{
 					if (isGNotNullGNT)
 					{
-						string string1;
-						if (FplvMaxGNT == null ? FplvMax.vMaxTyp == 2 || FplvMax.vMaxTyp == 3 : FplvMaxGNT.vMaxTyp == 2 || FplvMaxGNT.vMaxTyp == 3) string1 = " _ _";
-						else string1 = " __";
-						if (settings.ShowSpeedHeighleit) string1 = string1.Replace("_", "-");
-						stCols[settings.Use2ForSpeed ? 3 : 2].Add(string1);
+						string striche;
+						if (FplvMaxGNT == null ? FplvMax.vMaxTyp == 2 || FplvMax.vMaxTyp == 3 : FplvMaxGNT.vMaxTyp == 2 || FplvMaxGNT.vMaxTyp == 3) striche = " _ _";
+						else striche = " __";
+						if (settings.ShowSpeedHeighleit) striche = striche.Replace("_", "-");
+						stCols[settings.Use2ForSpeed ? 3 : 2].Add(striche);
 						if (settings.ShowSpeedHeighleit) stCols[settings.Use2ForSpeed ? 2 : 3].Add("b");
 					}
 					else if (is2GNotNullGNT)
 					{
-						string string1;
-						if (gglEntry.FplvMaxGNT == null ? gglEntry.FplvMax.vMaxTyp == 2 || gglEntry.FplvMax.vMaxTyp == 3 : gglEntry.FplvMaxGNT.vMaxTyp == 2 || gglEntry.FplvMaxGNT.vMaxTyp == 3) string1 = " _ _";
-						else string1 = " __";
-						if (settings.ShowSpeedHeighleit) string1 = string1.Replace("_", "-");
-						stCols[settings.Use2ForSpeed ? 3 : 2].Add(string1);
+						string striche;
+						if (gglEntry.FplvMaxGNT == null ? gglEntry.FplvMax.vMaxTyp == 2 || gglEntry.FplvMax.vMaxTyp == 3 : gglEntry.FplvMaxGNT.vMaxTyp == 2 || gglEntry.FplvMaxGNT.vMaxTyp == 3) striche = " _ _";
+						else striche = " __";
+						if (settings.ShowSpeedHeighleit) striche = striche.Replace("_", "-");
+						stCols[settings.Use2ForSpeed ? 3 : 2].Add(striche);
 						if (settings.ShowSpeedHeighleit) stCols[settings.Use2ForSpeed ? 2 : 3].Add("b");
 					}
 				}
