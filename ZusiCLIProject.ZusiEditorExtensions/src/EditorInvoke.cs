@@ -433,23 +433,30 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
         public Zusi StreckenDatei { get; private set; }
         public Zusi Ls3Datei { get; private set; }
 
+        /// <summary>
+        /// The watchers and loaded data are cleared together with the names and paths, so no state
+        /// from an earlier title survives.
+        /// </summary>
+        private void ClearDateien()
+        {
+            StreckenDateiName = null;
+            Ls3DateiName = null;
+            StreckenDateiFullPath = null;
+            StreckenDateiRelativePath = null;
+            Ls3DateiFullPath = null;
+            streckenWatcher?.Dispose();
+            streckenWatcher = null;
+            ls3Watcher?.Dispose();
+            ls3Watcher = null;
+            StreckenDatei = null;
+            Ls3Datei = null;
+        }
+
         private void ZusiStreckendateiLaden()
         {
             if (string.IsNullOrEmpty(z3dEditWindowBuffer))
             {
-                StreckenDateiName = null;
-                Ls3DateiName = null;
-                StreckenDateiFullPath = null;
-                StreckenDateiRelativePath = null;
-                Ls3DateiFullPath = null;
-                // The watchers and loaded data are cleared together with the paths, so no state
-                // from an earlier title survives.
-                streckenWatcher?.Dispose();
-                streckenWatcher = null;
-                ls3Watcher?.Dispose();
-                ls3Watcher = null;
-                StreckenDatei = null;
-                Ls3Datei = null;
+                ClearDateien();
             }
             else
             {
@@ -459,33 +466,11 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
                 string editorTitle = z3dEditWindowBuffer.Remove(0, "Zusi 3D-Editor".Length).Trim();
                 editorTitle = editorTitle.Replace("[", "").Replace("]", "");
                 string[] splt = editorTitle.Split(new string[] { ", " }, StringSplitOptions.None);
-                if (splt.Length != 2)
-                {
-                    StreckenDateiName = null;
-                    Ls3DateiName = null;
-                    StreckenDateiFullPath = null;
-                    StreckenDateiRelativePath = null;
-                    Ls3DateiFullPath = null;
-                    streckenWatcher?.Dispose();
-                    streckenWatcher = null;
-                    ls3Watcher?.Dispose();
-                    ls3Watcher = null;
-                    StreckenDatei = null;
-                    Ls3Datei = null;
-                }
-                else
+                ClearDateien();
+                if (splt.Length == 2)
                 {
                     StreckenDateiName = splt[0];
                     Ls3DateiName = splt[1];
-                    StreckenDateiFullPath = null;
-                    StreckenDateiRelativePath = null;
-                    Ls3DateiFullPath = null;
-                    streckenWatcher?.Dispose();
-                    streckenWatcher = null;
-                    ls3Watcher?.Dispose();
-                    ls3Watcher = null;
-                    StreckenDatei = null;
-                    Ls3Datei = null;
                     string[] dataDirs = Datei.GetZusiDataDirs();
                     foreach (string dataDir in dataDirs)
                     {
@@ -516,12 +501,6 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
                     }
                     if (File.Exists(StreckenDateiFullPath))
                     {
-                        if (streckenWatcher != null)
-                        {
-                            streckenWatcher.EnableRaisingEvents = false;
-                            streckenWatcher.Dispose();
-                            streckenWatcher = null;
-                        }
                         streckenWatcher = new FileSystemWatcher(Path.GetDirectoryName(StreckenDateiFullPath), StreckenDateiName);
                         FileSystemEventHandler changedHandler = new FileSystemEventHandler((object o, FileSystemEventArgs e) =>
                         {
@@ -540,12 +519,6 @@ namespace ZusiCLIProject.FileLibrary.Zusi3.ZusiEditorExtensions
                     }
                     if (File.Exists(Ls3DateiFullPath))
                     {
-                        if (ls3Watcher != null)
-                        {
-                            ls3Watcher.EnableRaisingEvents = false;
-                            ls3Watcher.Dispose();
-                            ls3Watcher = null;
-                        }
                         ls3Watcher = new FileSystemWatcher(Path.GetDirectoryName(Ls3DateiFullPath), Ls3DateiName);
                         FileSystemEventHandler changedHandler = new FileSystemEventHandler((object o, FileSystemEventArgs e) =>
                         {
